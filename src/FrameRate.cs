@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class FrameRate : MonoBehaviour
+{
+
+	// Use this for initialization
+	void Awake ()
+	{
+
+		if (vsync) {
+			Application.targetFrameRate = frameRate;
+			QualitySettings.vSyncCount = 1;	//vsyncCount =1번당 1 프레임, vsyncCount 0번시 targetFrame으로 작동
+		} else {
+			// -1 restores the platform default rate once vSyncCount 0 stops pacing frames.
+			Application.targetFrameRate = -1;
+			QualitySettings.vSyncCount = 0;
+		}
+	}
+
+	void Start ()
+	{
+	}
+
+	public int frameRate = 60;
+	public bool vsync;
+	// Update is called once per frame
+	void Update ()
+	{
+
+	}
+}
