@@ -1,5 +1,4 @@
 using UnityEngine;
-using GlobalDefine;
 
 /// <summary>
 /// Follows the player's y at a fixed offset while x stays where it started; shaking adds random

@@ -167,7 +167,7 @@ public class GameManager : Singleton<GameManager> {
 	{
 		GameObject newPanel = GameObject.Instantiate (pauseUI, PopupParent (), false) as GameObject;
 
-		PopupPauseBehaviour pause = newPanel.GetComponent<PopupPauseBehaviour> ();
+		PauseUI pause = newPanel.GetComponent<PauseUI> ();
 
 		newPanel.layer = LayerMask.NameToLayer ("UI");
 	}

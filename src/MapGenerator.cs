@@ -565,8 +565,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
         if (starChangerLine <= 0)
         {
-            // This uses the missile rate, not a star changer rate.
-            if (dataManager.MissileInfo.regen_rate >= UnityEngine.Random.Range(1, 101))
+            if (dataManager.EtcInfo.starChangerDropRate >= UnityEngine.Random.Range(1, 101))
             {
                 int emptySlot = GetEmptySlot(line);
                 if (emptySlot >= 0)

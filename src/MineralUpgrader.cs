@@ -47,7 +47,7 @@ public class MineralUpgrader : MonoBehaviour {
 
         if (t_mineralUpgrade < 10)
         {
-            START_INFO t_start_info = Singleton<DataManager>.Instance.StartInfo;
+            StartInfo t_start_info = Singleton<DataManager>.Instance.StartInfo;
             int price = 200;
 			int price_value = price;
 			int growthRate = price / 5;

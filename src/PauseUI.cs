@@ -2,6 +2,24 @@ using UnityEngine;
 
 public class PauseUI : MonoBehaviour {
 
+    // The game stays paused while this popup is open; the token goes back when the popup goes.
+    GameManager gameManager;
+    PauseObject pause;
+
+    void Awake()
+    {
+        gameManager = Singleton<GameManager>.Instance;
+        pause = gameManager.Pause();
+    }
+
+    void OnDestroy()
+    {
+        if (gameManager != null)
+        {
+            gameManager.Unpause(pause);
+        }
+    }
+
     public void BackToMain()
     {
         // Cleared before the scene change so the game is not treated as still running.
@@ -12,5 +30,6 @@ public class PauseUI : MonoBehaviour {
 
 	public void Continue()
 	{
+		Destroy(gameObject);
 	}
 }

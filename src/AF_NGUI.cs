@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Stands in for AF's NGUI bridge widget: AF_SPRITE_ANI adds it in NGUI mode and sets its depth.
+public class AF_NGUI : MonoBehaviour {
+
+	public int depth;
+}

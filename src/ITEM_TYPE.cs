@@ -1,0 +1,9 @@
+public enum ITEM_TYPE
+{
+	OIL,
+	STAR,
+	BOOSTER,
+	MISSILE,
+	STAR_CHANGER,
+	GOLD,
+}

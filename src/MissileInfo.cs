@@ -1,0 +1,10 @@
+public class MissileInfo
+{
+	public float speed;
+	public float duration;
+	public float x_sacle;
+	public float y_scale;
+	public int gen_line_min;
+	public int gen_line_max;
+	public int regen_rate;
+}

@@ -1,0 +1,21 @@
+// Stand-in for the Tapjoy offer wall: showing a placement is only recorded; no currency is ever
+// spent by it. OnSpendTapjoyCurrency is the event a test may raise through G.EventSystem.Raise.
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+
+public class OnSpendTapjoyCurrency
+{
+	public int Balance;
+}
+
+public class TapjoyService
+{
+	public int Shown;
+
+	public IEnumerator ProcessShowPlacement(Transform _parent)
+	{
+		Shown++;
+		yield break;
+	}
+}

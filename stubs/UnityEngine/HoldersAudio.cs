@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: audio. Plays nothing; Play sets isPlaying, Stop clears it.
+
+namespace UnityEngine
+{
+	public class AudioSource : Behaviour
+	{
+		public bool isPlaying { get; private set; }
+		public void Play() { isPlaying = true; }
+		public void Stop() { isPlaying = false; }
+	}
+}
