@@ -13,10 +13,11 @@ public abstract class UITweener : MonoBehaviour
 	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	float mFactor;
-	float mDirection = 1f;
-	float mDelayLeft;
-	bool mStarted;
+	// Play state, not serialized (a clone starts afresh)
+	[System.NonSerialized] float mFactor;
+	[System.NonSerialized] float mDirection = 1f;
+	[System.NonSerialized] float mDelayLeft;
+	[System.NonSerialized] bool mStarted;
 
 	public float tweenFactor
 	{
@@ -124,7 +125,7 @@ public class UIPlayTween : MonoBehaviour
 	public bool includeChildren;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	List<UITweener> mPlaying;
+	[System.NonSerialized] List<UITweener> mPlaying;
 
 	public void Play(bool forward)
 	{

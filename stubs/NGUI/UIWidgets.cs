@@ -69,8 +69,8 @@ public class UITable : MonoBehaviour
 
 public class UIScrollView : MonoBehaviour
 {
-	Vector3 mStart;
-	bool mStartSet;
+	[System.NonSerialized] Vector3 mStart;
+	[System.NonSerialized] bool mStartSet;
 
 	protected void Start()
 	{

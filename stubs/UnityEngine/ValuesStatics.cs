@@ -45,17 +45,13 @@ namespace UnityEngine
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static bool HasKey(string key) => values.ContainsKey(key);
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 	}
 
-	public enum KeyCode { None = 0, Escape = 27 }
+	public enum KeyCode { Escape = 27 }
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 	}
 
@@ -70,7 +66,7 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) => button == 0 && mouse;
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 		public static int touchCount => touches.Length;
-		public static Touch GetTouch(int index) => new Touch { fingerId = index, position = touches[index] };
+		public static Touch GetTouch(int index) => new Touch { position = touches[index] };
 		public static bool GetKey(KeyCode key) => keys.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 
