@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Pool of prefab instances. The get/return actions are EventDelegates called with the object.
+/// Pool of prefab instances, kept inactive. The get/return actions are EventDelegates called with the object.
 /// Objects destroyed meanwhile (scene change) are dropped, never handed out.
 /// </summary>
 public class PrefabPool
@@ -56,6 +56,7 @@ public class PrefabPool
 	public void ReturnItem(GameObject go)
 	{
 		Run(returnAction, go);
+		go.SetActive(false);
 		pool.Add(go);
 	}
 

@@ -1,0 +1,204 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class NetTests
+{
+	class Listener : MonoBehaviour_Event
+	{
+		public List<string> Got = new List<string>();
+		public void Event(MSG_TYPE _type, MSG_paser _msg) { Got.Add(_type + " " + _msg.GetText()); }
+	}
+
+	static IEnumerator Flag(IEnumerator e, bool[] done)
+	{
+		yield return e;
+		done[0] = true;
+	}
+
+	static void Run(IEnumerator e)
+	{
+		bool[] done = { false };
+		G.App.StartCoroutine(Flag(e, done));
+		Kit.Until(() => done[0]);
+	}
+
+	static GameServer Server()
+	{
+		Kit.Boot("game_scene");
+		return Host.StartServer();
+	}
+
+	static void Connect(bool join)
+	{
+		Net_ST.I.Connect(true, null);
+		Kit.Until(() => Net_ST.I.Get_State() == SOCKET_STATE.MSGREADY);
+		if (join)
+			Run(Net_ST.I.QUICK_JOIN(null));
+		Run(Net_ST.I.QUICK_LOGIN(null));
+	}
+
+	static string Uid { get { return PlayerPrefs.GetString("LOGIN_UID"); } }
+
+	[Fact]
+	public void SaveIsReadBackByANewClient()
+	{
+		GameServer s = Server();
+		try
+		{
+			Connect(true);
+			DataManager dm = DataManager.Instance;
+			dm.bestScore = 900;
+			dm.weeklyBestScore = 400;
+			dm.StartInfo.mineralUpgrade = 3;
+			dm.CharacterUnlockInfo.AddCharacterIndex(2);
+			Net_ST.I.INVEN_GEM = 55;
+			Run(dm.SaveAllNetworkData());
+			Assert.Equal(900, G.Platform.Game.Scores["leaderboard_player_score"]);
+			string uid = Uid;
+			s.Accounts[uid]["nick"] = "Kim";
+
+			Kit.Boot("game_scene");
+			G.BuildSettings.ServerPort = s.Port;
+			PlayerPrefs.SetString("LOGIN_UID", uid);
+			Connect(false);
+			Run(DataManager.Instance.LoadAllNetworkData());
+			dm = DataManager.Instance;
+			Assert.Equal(new[] { 900, 400, 3, 55 }, new[] { dm.bestScore, dm.weeklyBestScore, dm.StartInfo.mineralUpgrade, Net_ST.I.INVEN_GEM });
+			Assert.Equal(new List<int> { 2 }, dm.CharacterUnlockInfo.characterIndexes);
+			Assert.Equal("Kim", STD.I.m_myNick);
+			Assert.Single(s.Accounts);
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+
+	[Fact]
+	public void FirstLoginGetsTheDefaults()
+	{
+		GameServer s = Server();
+		try
+		{
+			Connect(true);
+			DataManager dm = DataManager.Instance;
+			dm.bestScore = -5;
+			dm.weeklyBestScore = 9;
+			dm.StartInfo.mineralUpgrade = 4;
+			Net_ST.I.INVEN_GEM = 7;
+			STD.I.m_myNick = "Lee";
+			Run(dm.LoadAllNetworkData());
+			Assert.Equal(new[] { 0, 0, 1, 7 }, new[] { dm.bestScore, dm.weeklyBestScore, dm.StartInfo.mineralUpgrade, Net_ST.I.INVEN_GEM });
+			Assert.Equal(new List<int> { 0 }, dm.CharacterUnlockInfo.characterIndexes);
+			Assert.Equal(new List<int> { 0 }, JsonUtility.FromJson<CharacterUnlockData>(s.Accounts[Uid]["character"]).characterIndexes);
+			Assert.Equal("Lee", STD.I.m_myNick);
+			Assert.Contains("achievement_start_travel", G.Platform.Game.Achievements);
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+
+	[Fact]
+	public void HigherLocalBestIsPushedLowerIsReplaced()
+	{
+		GameServer s = Server();
+		try
+		{
+			Connect(true);
+			s.Accounts[Uid]["score_best"] = "300";
+			DataManager dm = DataManager.Instance;
+			dm.bestScore = 500;
+			Run(dm.LoadAllNetworkData());
+			Assert.Equal(500, dm.bestScore);
+			Assert.Equal("500", s.Accounts[Uid]["score_best"]);
+			Assert.Equal(500, G.Platform.Game.Scores["leaderboard_player_score"]);
+
+			dm.bestScore = 100;
+			Run(dm.LoadAllNetworkData());
+			Assert.Equal(500, dm.bestScore);
+			Assert.Equal("500", s.Accounts[Uid]["score_best"]);
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+
+	[Fact]
+	public void GemsAddedOnTheServerReachInvenGem()
+	{
+		GameServer s = Server();
+		try
+		{
+			Listener l = new Listener();
+			Connect(false);
+			Net_ST.I.Call_InvenMoney(l);
+			Kit.Until(() => l.Got.Count == 1);
+			Assert.Equal("INVEN_MONEY not_login", l.Got[0]);
+
+			Run(Net_ST.I.QUICK_JOIN(null));
+			Run(Net_ST.I.QUICK_LOGIN(null));
+			Net_ST.I.Call_PrivateValAdd(l, "gem", 15);
+			Net_ST.I.Call_InvenMoney(l);
+			Kit.Until(() => l.Got.Count == 3);
+			Assert.Equal(15, Net_ST.I.INVEN_GEM);
+			Assert.Equal("INVEN_MONEY ok\t15", l.Got[2]);
+
+			Net_ST.I.Call_InvenBuy(l, "7:0");
+			Net_ST.I.Call_InvenBuy(l, "7:2");
+			Net_ST.I.Call_InvenDB(l);
+			Net_ST.I.Call_InvenNow(l);
+			Kit.Until(() => l.Got.Count == 7);
+			Assert.Equal(new[] { "INVEN_BUY bad_count", "INVEN_BUY ok\t7\t2", "INVEN_DB ok\t7:2", "INVEN_NOW ok\t15" }, l.Got.GetRange(3, 4));
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+
+	[Fact]
+	public void NoServerGivesServerNotFound()
+	{
+		GameServer s = Server();
+		try
+		{
+			Connect(true);
+			s.Stop();
+			Kit.Until(() => Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT);
+
+			Listener l = new Listener();
+			Net_ST.I.Connect(true, l);
+			Kit.Until(() => l.Got.Count == 1);
+			Assert.Equal("SERVER_NOTFOUND ", l.Got[0]);
+			Assert.Equal(SOCKET_STATE.DISCONNECT, Net_ST.I.Get_State());
+			Net_ST.I.INVEN_GEM = 4;
+			Run(DataManager.Instance.SaveGem());
+			Run(DataManager.Instance.LoadAllNetworkData());
+			Assert.Equal(4, Net_ST.I.INVEN_GEM);
+			Assert.Single(l.Got);
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+
+	[Fact]
+	public void OutOfMoneyOfflineShowsOnlyTheNotice()
+	{
+		Kit.Boot("game_scene");
+		Host.Frames(2);
+		Transform parent = GameObject.FindGameObjectWithTag("PopupParent").transform;
+		int before = parent.childCount;
+		Assert.Null(GameManager.Instance.OutOfMoneyPopup(5));
+		Assert.Equal(before + 1, parent.childCount);
+		ScriptPopupOk ok = parent.GetChild(before).GetComponent<ScriptPopupOk>();
+		Assert.Equal("별 부족", ok.m_textLabel.text);
+		Assert.Equal(7, ok.GetComponent<UIPanel>().depth);
+		Assert.Null(Object.FindObjectOfType<ScriptPopupYesNo>());
+
+		GameServer s = Host.StartServer();
+		try
+		{
+			Connect(true);
+			Assert.NotNull(GameManager.Instance.OutOfMoneyPopup(5).GetComponent<ScriptPopupYesNo>());
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+}
