@@ -19,12 +19,6 @@ public abstract class UITweener : MonoBehaviour
 	[System.NonSerialized] float mDelayLeft;
 	[System.NonSerialized] bool mStarted;
 
-	public float tweenFactor
-	{
-		get { return mFactor; }
-		set { mFactor = Mathf.Clamp01(value); }
-	}
-
 	protected void Update()
 	{
 		float dt = Time.deltaTime;
@@ -72,7 +66,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void PlayForward() { Play(true); }
 
-	public void PlayReverse() { Play(false); }
 
 	public void Play(bool forward)
 	{

@@ -149,7 +149,6 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(routine);
 		public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, routine);
-		public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, null);
 
 		public void Invoke(string methodName, float time) => EngineLoop.invokes.Add((this, methodName, EngineLoop.now + time));
 		public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => ReferenceEquals(i.mb, this));

@@ -90,20 +90,14 @@ namespace UnityEngine
 			coroutines.Clear();
 			invokes.Clear();
 			destroys.Clear();
-			Resources.Clear(false);
-			SceneManager.Clear(false);
+			Resources.Clear();
+			SceneManager.Clear();
 			now = unscaledNow = fixedAcc = 0;
 			Time.frameCount = 0;
 			Time.timeScale = 1f;
 			Time.fixedDeltaTime = Time.deltaTime = Time.unscaledDeltaTime = Frame;
 			EngineValues.Reset();
 			Errors.Clear();
-		}
-
-		public static void ClearRegistrations()
-		{
-			Resources.Clear(true);
-			SceneManager.Clear(true);
 		}
 
 		static bool Live(MonoBehaviour mb) => !mb.destroyed && mb.lcAwake && mb.enabledFlag && mb.gameObject.activeInHierarchy;
@@ -363,7 +357,6 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static int frameCount { get; internal set; }
 		public static float time => (float)EngineLoop.now;
-		public static float unscaledTime => (float)EngineLoop.unscaledNow;
 		// Simulated like the rest: 1/60 s a frame, whatever the wall clock says.
 		public static float realtimeSinceStartup => (float)EngineLoop.unscaledNow;
 	}

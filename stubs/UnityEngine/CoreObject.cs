@@ -19,7 +19,6 @@ namespace UnityEngine
 		internal bool destroyed;
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		static bool Dead(Object o) => (object)o == null || o.destroyed;

@@ -86,11 +86,10 @@ namespace UnityEngine
 		static int BE(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
 
 		// Prefab assets are marked destroyed so that nothing keeps using one from before.
-		internal static void Clear(bool registrations)
+		internal static void Clear()
 		{
 			foreach (Object o in cache.Values) if (o is GameObject g) EngineLoop.DestroyNow(g);
 			cache.Clear();
-			if (registrations) prefabs.Clear();
 		}
 	}
 }
@@ -130,11 +129,10 @@ namespace UnityEngine.SceneManagement
 			finally { EngineLoop.Release(); }
 		}
 
-		internal static void Clear(bool registrations)
+		internal static void Clear()
 		{
 			active = "";
 			pending = null;
-			if (registrations) scenes.Clear();
 		}
 	}
 }

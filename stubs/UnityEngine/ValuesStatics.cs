@@ -108,10 +108,8 @@ namespace UnityEngine
 
 		// Records for the driver.
 		public static readonly List<string> OpenedUrls = new List<string>();
-		public static bool QuitRequested { get; private set; }
 
 		public static void OpenURL(string url) { OpenedUrls.Add(url); }
-		public static void Quit() { QuitRequested = true; }
 
 		internal static void Reset()
 		{
@@ -120,7 +118,6 @@ namespace UnityEngine
 			systemLanguage = SystemLanguage.Korean;
 			targetFrameRate = -1;
 			OpenedUrls.Clear();
-			QuitRequested = false;
 		}
 	}
 
