@@ -34,6 +34,6 @@ public class STD : Singleton<STD>
 	// The reminder to come back, a day from now.
 	public void Local_Push()
 	{
-		NPBinding.NotificationService.ScheduleLocalNotification("드릴러: 우주가 기다리고 있어요! 지금 출발하세요.", 24 * 60 * 60);
+		NPBinding.NotificationService.ScheduleLocalNotification("우주가 기다리고 있어요! 지금 출발하세요.", 24 * 60 * 60);
 	}
 }
