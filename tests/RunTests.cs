@@ -170,4 +170,23 @@ public class RunTests
 		Assert.Equal(-255f, ship.localPosition.x, 3);
 		Kit.NoErrors();
 	}
+
+	[Fact]
+	public void PowerUpsDropAtTheirOwnRates()
+	{
+		Kit.StartRun();
+		HashSet<Transform> old = new HashSet<Transform>(Lines());
+		DataManager dm = DataManager.Instance;
+		dm.MissileInfo.regen_rate = 0;
+		dm.BoosterInfo.regen_rate = 0;
+		dm.EtcInfo.starChangerDropRate = 100;
+		dm.EtcInfo.starChangerLineMin = dm.EtcInfo.starChangerLineMax = 1;
+		for (int i = 0; i < 30; ++i)
+			MapGenerator.Instance.GenerateLine();
+		List<ITEM_TYPE> kinds = Lines().Where(l => !old.Contains(l)).SelectMany(l => l.GetComponentsInChildren<DrillerItem>()).Where(d => d.GetComponent<MeteorBlock>() == null && d.transform.parent.GetComponent<BarrierLine>() != null).Select(d => d.type).ToList();
+		Assert.Contains(ITEM_TYPE.STAR_CHANGER, kinds);
+		Assert.DoesNotContain(ITEM_TYPE.MISSILE, kinds);
+		Assert.DoesNotContain(ITEM_TYPE.BOOSTER, kinds);
+		Kit.NoErrors();
+	}
 }
