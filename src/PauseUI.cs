@@ -3,21 +3,16 @@ using UnityEngine;
 public class PauseUI : MonoBehaviour {
 
     // The game stays paused while this popup is open; the token goes back when the popup goes.
-    GameManager gameManager;
     PauseObject pause;
 
     void Awake()
     {
-        gameManager = Singleton<GameManager>.Instance;
-        pause = gameManager.Pause();
+        pause = Singleton<GameManager>.Instance.Pause();
     }
 
     void OnDestroy()
     {
-        if (gameManager != null)
-        {
-            gameManager.Unpause(pause);
-        }
+        Singleton<GameManager>.Instance.Unpause(pause);
     }
 
     public void BackToMain()
