@@ -19,22 +19,6 @@ public static class PopupPrefabs
 		Resources.RegisterPrefab(Path + "PopupShopLite", () => ShopLite());
 	}
 
-	static GameObject Obj(string name, GameObject parent, bool active = true)
-	{
-		GameObject go = new GameObject(name);
-		if (parent != null)
-			go.transform.SetParent(parent.transform, false);
-		go.SetActive(active);
-		return go;
-	}
-
-	static UILabel Label(string name, GameObject parent, string text)
-	{
-		UILabel label = Obj(name, parent).AddComponent<UILabel>();
-		label.text = text;
-		return label;
-	}
-
 	static TweenAlpha Fade(GameObject go, float from, float to, int group, bool enabled)
 	{
 		TweenAlpha t = go.AddComponent<TweenAlpha>();
@@ -47,12 +31,12 @@ public static class PopupPrefabs
 	}
 
 	// The popup root with script T; shadow = the shadow object.
-	static T Popup<T>(string name, GameObject parent, out GameObject shadow) where T : MonoBehaviour
+	static T Popup<T>(string name, Transform parent, out GameObject shadow) where T : MonoBehaviour
 	{
-		GameObject root = Obj(name, parent);
+		GameObject root = Make.Obj(name, parent);
 		root.AddComponent<UIPanel>();
 		T script = root.AddComponent<T>();
-		shadow = Obj("Sprite_shadow", root);
+		shadow = Make.Obj("Sprite_shadow", root.transform);
 		shadow.AddComponent<UISprite>().alpha = 0f;
 		Fade(shadow, 0f, 1f, 0, true);
 		Fade(shadow, 1f, 0f, 1, false);
@@ -63,7 +47,7 @@ public static class PopupPrefabs
 		return script;
 	}
 
-	static T Base<T>(string name, GameObject parent = null) where T : ScriptPopupBase
+	static T Base<T>(string name, Transform parent = null) where T : ScriptPopupBase
 	{
 		GameObject shadow;
 		T script = Popup<T>(name, parent, out shadow);
@@ -74,26 +58,26 @@ public static class PopupPrefabs
 	static GameObject Ok<T>(string name) where T : ScriptPopupOk
 	{
 		T ok = Base<T>(name);
-		ok.m_titleLabel = Label("Label_title", ok.gameObject, "");
-		ok.m_textLabel = Label("Label_text", ok.gameObject, "");
+		ok.m_titleLabel = Make.Label("Label_title", ok.transform, "");
+		ok.m_textLabel = Make.Label("Label_text", ok.transform, "");
 		return ok.gameObject;
 	}
 
 	static GameObject Loading()
 	{
-		GameObject root = Obj("PopupLoading", null);
+		GameObject root = Make.Obj("PopupLoading");
 		root.AddComponent<UIPanel>();
 		root.AddComponent<ScriptPopupLoading>();
-		Label("Label_text", root, "Loading...");
+		Make.Label("Label_text", root.transform, "Loading...");
 		return root;
 	}
 
 	static GameObject Eyecatch()
 	{
-		GameObject root = Obj("PopupEyecatch", null);
+		GameObject root = Make.Obj("PopupEyecatch");
 		root.AddComponent<UIPanel>();
 		ScriptPopupEyecatch eye = root.AddComponent<ScriptPopupEyecatch>();
-		GameObject cover = Obj("Sprite_cover", root);
+		GameObject cover = Make.Obj("Sprite_cover", root.transform);
 		cover.AddComponent<UISprite>().alpha = 0f;
 		eye.m_fade = Fade(cover, 0f, 1f, 0, true);
 		return root;
@@ -101,15 +85,15 @@ public static class PopupPrefabs
 
 	static GameObject Toast()
 	{
-		GameObject root = Obj("PopupToast", null);
+		GameObject root = Make.Obj("PopupToast");
 		root.AddComponent<UIPanel>();
-		root.AddComponent<ScriptPopupToast>().m_textLabel = Label("Label_text", root, "");
+		root.AddComponent<ScriptPopupToast>().m_textLabel = Make.Label("Label_text", root.transform, "");
 		return root;
 	}
 
 	static GameObject FlyItem()
 	{
-		GameObject root = Obj("FlyItem", null);
+		GameObject root = Make.Obj("FlyItem");
 		root.AddComponent<UISprite>();
 		root.AddComponent<ScriptFlyItem>();
 		return root;
@@ -118,8 +102,8 @@ public static class PopupPrefabs
 	static GameObject Policy()
 	{
 		ScriptPopupPolicy policy = Base<ScriptPopupPolicy>("PopupPolicy");
-		Label("Label_title", policy.gameObject, "이용약관 동의");
-		Label("Label_text", policy.gameObject, "서비스 이용약관과 개인정보 처리방침에 동의하시겠습니까?");
+		Make.Label("Label_title", policy.transform, "이용약관 동의");
+		Make.Label("Label_text", policy.transform, "서비스 이용약관과 개인정보 처리방침에 동의하시겠습니까?");
 		return policy.gameObject;
 	}
 
@@ -129,42 +113,42 @@ public static class PopupPrefabs
 		ScriptPopupShopLite shop = Popup<ScriptPopupShopLite>("PopupShopLite", null, out shadow);
 		GameObject root = shop.gameObject;
 		shop.m_sprite_shadow = shadow;
-		shop.m_Label_Gem = Label("Label_Gem", root, "0");
+		shop.m_Label_Gem = Make.Label("Label_Gem", root.transform, "0");
 
-		GameObject list = Obj("Scroll View", root);
+		GameObject list = Make.Obj("Scroll View", root.transform);
 		shop.listPanel = list.AddComponent<UIPanel>();
 		list.AddComponent<UIScrollView>();
 		shop.m_shop_0_item_panel = list;
-		shop.m_shop_0_item_table = Obj("Table", list);
+		shop.m_shop_0_item_table = Make.Obj("Table", list.transform);
 		shop.m_shop_0_item_table.AddComponent<UITable>();
 
 		// The package row that SetLayout_pakage copies into the table.
-		GameObject row = Obj("RowBase_event", root, false);
+		GameObject row = Make.Obj("RowBase_event", root.transform, active: false);
 		row.AddComponent<UITexture>().height = 140;
-		GameObject info = Obj("Sprite_정보백판", row);
+		GameObject info = Make.Obj("Sprite_정보백판", row.transform);
 		info.AddComponent<UISprite>();
-		Label("Label_상품이름", info, "");
-		Label("Label_마감날짜", info, "");
-		GameObject sale = Obj("Sprite_할인률", row);
+		Make.Label("Label_상품이름", info.transform, "");
+		Make.Label("Label_마감날짜", info.transform, "");
+		GameObject sale = Make.Obj("Sprite_할인률", row.transform);
 		sale.AddComponent<UISprite>();
-		Label("Label_퍼센트", sale, "");
-		GameObject price = Obj("Sprite_금액백판", row);
+		Make.Label("Label_퍼센트", sale.transform, "");
+		GameObject price = Make.Obj("Sprite_금액백판", row.transform);
 		price.AddComponent<UISprite>();
-		Obj("Sprite_아이콘", price).AddComponent<UISprite>();
-		Label("Label_금액", price, "");
+		Make.Obj("Sprite_아이콘", price.transform).AddComponent<UISprite>();
+		Make.Label("Label_금액", price.transform, "");
 		shop.m_RowBase_event = row;
 
 		// The package detail popup that ShopDetail_Pakage copies.
-		ScriptPopupShopDetail detail = Base<ScriptPopupShopDetail>("PopupShopDetail", root);
-		detail.m_nameLabel = Label("Label_이름", detail.gameObject, "");
-		detail.m_priceLabel = Label("Label_금액", detail.gameObject, "");
+		ScriptPopupShopDetail detail = Base<ScriptPopupShopDetail>("PopupShopDetail", root.transform);
+		detail.m_nameLabel = Make.Label("Label_이름", detail.transform, "");
+		detail.m_priceLabel = Make.Label("Label_금액", detail.transform, "");
 		detail.gameObject.SetActive(false);
 		shop.m_ShopDetail_Pakage = detail.gameObject;
 
 		// The three star packs of OnBuyStarClick.
-		GameObject items = Obj("ItemList", root);
+		GameObject items = Make.Obj("ItemList", root.transform);
 		for (int i = 0; i < 3; ++i)
-			Obj("Item_" + i, items).AddComponent<UISprite>();
+			Make.Obj("Item_" + i, items.transform).AddComponent<UISprite>();
 		shop.itemListParent = items.transform;
 		return root;
 	}
