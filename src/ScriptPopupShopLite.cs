@@ -112,6 +112,8 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         switch (_msg_type)
         {
             case MSG_TYPE.PAKAGE_DB:
+                if (_msg.NextToken() == "ok") DIC_JSON_PAKAGE_DB = new Dictionary<string, LitJson.JsonData>(Net_ST.I.DIC_JSON_PRICE_DB);
+                SetLayout_pakage();
                 m_UI_SATATE = UI_STATE.READY_TOUCH;
                 break;
             case MSG_TYPE.PAKAGE_BUY:

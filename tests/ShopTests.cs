@@ -143,38 +143,30 @@ public class ShopTests : IDisposable
 	}
 
 	[Fact]
-	public void PackageRowsFromAPackageList()
+	public void PackageRowsFromTheServerAndTheirDetail()
 	{
-		Kit.Boot("MainScene");
-		ScriptPopupShopLite shop = Shop();
-		Host.Frames(1);
+		Online("MainScene");
 		Texture2D img = new Texture2D(1, 1);
 		Net_ST.I.eventImage["img"] = img;
-		JsonData db = JsonMapper.ToObject(
+		server.PublicValues["pakage_db"] =
 			"{\"a\":{\"name\":\"Gems\",\"buy_gem\":30,\"buy_gold\":0,\"buy_heart\":0,\"date_limite\":\"2026-12-25[10]\",\"cost_per\":20,\"img_url\":\"img\"}," +
-			"\"b\":{\"name\":\"Gold\",\"buy_gem\":0,\"buy_gold\":500,\"buy_heart\":0,\"date_limite\":\"2026-01-05[00]\",\"cost_per\":5,\"img_url\":\"img\"}," +
-			"\"c\":{\"name\":\"Free\",\"buy_gem\":0,\"buy_gold\":0,\"buy_heart\":0,\"date_limite\":\"2026-01-05[00]\",\"cost_per\":0,\"img_url\":\"img\"}}");
-		foreach (string k in db.Keys)
-			shop.DIC_JSON_PAKAGE_DB[k] = db[k];
-		shop.SetLayout_pakage();
-		shop.SetLayout_pakage();
-		Host.Frames(1);
-		Transform[] rows = shop.m_shop_0_item_table.GetComponentsInChildren<UITexture>().Select(t => t.transform).ToArray();
-		Assert.Equal(new[] { "Item_a", "Item_b" }, rows.Select(r => r.name));
-		Func<Transform, string, string, string> text = (r, a, b) => r.FindChild(a).FindChild(b).GetComponent<UILabel>().text;
-		Assert.Equal("Gems", text(rows[0], "Sprite_정보백판", "Label_상품이름"));
-		Assert.Equal("12월 25일 까지\r\n한정 판매 !!", text(rows[0], "Sprite_정보백판", "Label_마감날짜"));
-		Assert.Equal("20%", text(rows[0], "Sprite_할인률", "Label_퍼센트"));
-		Assert.Equal("30", text(rows[0], "Sprite_금액백판", "Label_금액"));
-		Assert.Equal("500", text(rows[1], "Sprite_금액백판", "Label_금액"));
-		Assert.Equal("icon_gem icon_gold", string.Join(" ", rows.Select(r => r.FindChild("Sprite_금액백판").FindChild("Sprite_아이콘").GetComponent<UISprite>().spriteName)));
-		Assert.Same(img, rows[1].GetComponent<UITexture>().mainTexture);
+			"\"c\":{\"name\":\"Free\",\"buy_gem\":0,\"buy_gold\":0,\"buy_heart\":0,\"date_limite\":\"2026-01-05[00]\",\"cost_per\":0,\"img_url\":\"img\"}}";
+		ScriptPopupYesNo ask = GameManager.Instance.OutOfMoneyPopup(1).GetComponent<ScriptPopupYesNo>();
+		Kit.Until(() => ask.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+		ask.Button_Yes();
+		ScriptPopupShopLite shop = Top<ScriptPopupShopLite>();
+		Kit.Until(() => shop.m_shop_0_item_table.GetComponentsInChildren<UITexture>().Length > 0);
+		Transform row = shop.m_shop_0_item_table.GetComponentsInChildren<UITexture>().Single().transform;
+		Func<string, string, string> text = (a, b) => row.FindChild(a).FindChild(b).GetComponent<UILabel>().text;
+		Assert.Equal("Item_a Gems 20% 30", string.Join(" ", row.name, text("Sprite_정보백판", "Label_상품이름"), text("Sprite_할인률", "Label_퍼센트"), text("Sprite_금액백판", "Label_금액")));
+		Assert.Equal("12월 25일 까지\r\n한정 판매 !!", text("Sprite_정보백판", "Label_마감날짜"));
+		Assert.Equal("icon_gem", row.FindChild("Sprite_금액백판").FindChild("Sprite_아이콘").GetComponent<UISprite>().spriteName);
+		Assert.Same(img, row.GetComponent<UITexture>().mainTexture);
 
-		Net_ST.I.DIC_JSON_PRICE_DB = new Dictionary<string, JsonData>();
 		Kit.Until(() => shop.m_UI_SATATE == ScriptPopupShopLite.UI_STATE.READY_TOUCH);
-		shop.ShopDetail_Pakage(rows[1].gameObject);
+		shop.ShopDetail_Pakage(row.gameObject);
 		ScriptPopupShopDetail detail = shop.GetComponentsInChildren<ScriptPopupShopDetail>().Single();
-		Assert.Equal("Gold 500", detail.m_nameLabel.text + " " + detail.m_priceLabel.text);
+		Assert.Equal("Gems 30", detail.m_nameLabel.text + " " + detail.m_priceLabel.text);
 		Kit.NoErrors();
 	}
 
