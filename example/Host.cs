@@ -19,7 +19,7 @@ public static class Host
 	// The caller stops it when done.
 	public static GameServer StartServer()
 	{
-		GameServer server = new GameServer("127.0.0.1", 0);
+		GameServer server = new GameServer(G.BuildSettings.ServerHost, 0);
 		server.Start();
 		G.BuildSettings.ServerPort = server.Port;
 		return server;

@@ -2,7 +2,7 @@
 // Make holds the shapes the scene and prefab builders repeat.
 using UnityEngine;
 
-static class Make
+public static class Make
 {
 	// The sprite-animation sheet and the ids the placeholder holds (src/Resources/Driller/Sprite/driller.json).
 	public const string Sheet = "Driller/Sprite/driller";

@@ -31,7 +31,7 @@ public static class PopupPrefabs
 	}
 
 	// The popup root with script T; shadow = the shadow object.
-	static T Popup<T>(string name, Transform parent, out GameObject shadow) where T : MonoBehaviour
+	public static T Popup<T>(string name, Transform parent, out GameObject shadow) where T : MonoBehaviour
 	{
 		GameObject root = Make.Obj(name, parent);
 		root.AddComponent<UIPanel>();

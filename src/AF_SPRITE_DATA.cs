@@ -3,14 +3,17 @@ using UnityEngine;
 
 // Sprite data played by AF_SPRITE_ANI. The file holds plain lists (modules, animations);
 // AF_STM indexes them into the dictionaries after loading.
+[System.Serializable]
 public class AF_SPRITE_DATA {
 
+	[System.Serializable]
 	public class MODULE
 	{
 		public int ID;
 		public float L, T, R, B, CX, CY;
 	}
 
+	[System.Serializable]
 	public class TICK
 	{
 		public int FRAME;
@@ -58,6 +61,7 @@ public class AF_SPRITE_DATA {
 	}
 
 	// MODULE_INDEX: 1xxxx a module of module_list, 2xxxx an event, 3xxxx a slot.
+	[System.Serializable]
 	public class LAYER
 	{
 		public int MODULE_INDEX;
@@ -66,6 +70,7 @@ public class AF_SPRITE_DATA {
 		public TICK RateTick = new TICK();	// the tick at the frame being drawn
 	}
 
+	[System.Serializable]
 	public class ANIMATION
 	{
 		public int ID;

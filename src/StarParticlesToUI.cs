@@ -25,7 +25,7 @@ public class StarParticlesToUI : MonoBehaviour
 		for (int i = 0; i < size; ++i)
 		{
 			ParticlePositionMover mover = GameManager.Instance.ParticleMover;
-			mover.Set(transform.position, i * spread / Mathf.Max(size, 20), flyTime);
+			mover.Set(i * spread / Mathf.Max(size, 20), flyTime);
 			movers.Add(mover);
 		}
 	}
@@ -33,10 +33,9 @@ public class StarParticlesToUI : MonoBehaviour
 	void Update()
 	{
 		GameManager gm = GameManager.Instance;
-		Vector3 target = gm.starScale != null ? gm.starScale.transform.position : transform.position;
 		for (int i = movers.Count - 1; i >= 0; --i)
 		{
-			if (movers[i].MoveTo(target, Time.deltaTime))
+			if (movers[i].Move(Time.deltaTime))
 			{
 				gm.ReturnParticleMover(movers[i]);
 				movers.RemoveAt(i);

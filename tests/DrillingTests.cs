@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 5 through game_scene: blocks and items are built by the game's MapGenerator and pools, the
-// contacts are sent as the engine would report them.
+// Drilling and items through game_scene: blocks and items are built by the game's MapGenerator and
+// pools, the contacts are sent as the engine would report them.
 public class DrillingTests
 {
 	GameManager gm;

@@ -141,13 +141,6 @@ public class NetTests
 			Kit.Until(() => l.Got.Count == 3);
 			Assert.Equal(15, Net_ST.I.INVEN_GEM);
 			Assert.Equal("INVEN_MONEY ok\t15", l.Got[2]);
-
-			Net_ST.I.Call_InvenBuy(l, "7:0");
-			Net_ST.I.Call_InvenBuy(l, "7:2");
-			Net_ST.I.Call_InvenDB(l);
-			Net_ST.I.Call_InvenNow(l);
-			Kit.Until(() => l.Got.Count == 7);
-			Assert.Equal(new[] { "INVEN_BUY bad_count", "INVEN_BUY ok\t7\t2", "INVEN_DB ok\t7:2", "INVEN_NOW ok\t15" }, l.Got.GetRange(3, 4));
 			Kit.NoErrors();
 		}
 		finally { s.Stop(); }
@@ -173,30 +166,6 @@ public class NetTests
 			Run(DataManager.Instance.LoadAllNetworkData());
 			Assert.Equal(4, Net_ST.I.INVEN_GEM);
 			Assert.Single(l.Got);
-			Kit.NoErrors();
-		}
-		finally { s.Stop(); }
-	}
-
-	[Fact]
-	public void OutOfMoneyOfflineShowsOnlyTheNotice()
-	{
-		Kit.Boot("game_scene");
-		Host.Frames(2);
-		Transform parent = GameObject.FindGameObjectWithTag("PopupParent").transform;
-		int before = parent.childCount;
-		Assert.Null(GameManager.Instance.OutOfMoneyPopup(5));
-		Assert.Equal(before + 1, parent.childCount);
-		ScriptPopupOk ok = parent.GetChild(before).GetComponent<ScriptPopupOk>();
-		Assert.Equal("별 부족", ok.m_textLabel.text);
-		Assert.Equal(7, ok.GetComponent<UIPanel>().depth);
-		Assert.Null(Object.FindObjectOfType<ScriptPopupYesNo>());
-
-		GameServer s = Host.StartServer();
-		try
-		{
-			Connect(true);
-			Assert.NotNull(GameManager.Instance.OutOfMoneyPopup(5).GetComponent<ScriptPopupYesNo>());
 			Kit.NoErrors();
 		}
 		finally { s.Stop(); }

@@ -19,38 +19,9 @@ public class PopupTests
 		sink = parent.gameObject.AddComponent<PopupSink>();
 	}
 
-	static T Child<T>(GameObject root, string name) where T : Component
-	{
-		GameObject go = new GameObject(name);
-		go.transform.SetParent(root.transform, false);
-		return go.AddComponent<T>();
-	}
+	static T Child<T>(GameObject root, string name) where T : Component { return Make.Add<T>(name, root.transform); }
 
-	// Built like the popups of example/PopupPrefabs.cs: UIPanel root, shadow fading in (group 0)
-	// and out (group 1), the root's UIPlayTween (group 1) calling Closed.
-	static T Popup<T>(out GameObject shadow) where T : MonoBehaviour
-	{
-		GameObject root = new GameObject(typeof(T).Name);
-		root.transform.SetParent(parent, false);
-		root.AddComponent<UIPanel>();
-		T script = root.AddComponent<T>();
-		shadow = Child<UISprite>(root, "Sprite_shadow").gameObject;
-		shadow.GetComponent<UISprite>().alpha = 0f;
-		for (int g = 0; g < 2; ++g)
-		{
-			TweenAlpha t = shadow.AddComponent<TweenAlpha>();
-			t.from = g;
-			t.to = 1 - g;
-			t.duration = 0.2f;
-			t.tweenGroup = g;
-			t.enabled = g == 0;
-		}
-		UIPlayTween close = root.AddComponent<UIPlayTween>();
-		close.tweenTarget = shadow;
-		close.tweenGroup = 1;
-		EventDelegate.Add(close.onFinished, new EventDelegate(script, "Closed"));
-		return script;
-	}
+	static T Popup<T>(out GameObject shadow) where T : MonoBehaviour { return PopupPrefabs.Popup<T>(typeof(T).Name, parent, out shadow); }
 
 	static void Ready(ScriptPopupBase p) { Kit.Until(() => p.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH); }
 

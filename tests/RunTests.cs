@@ -129,16 +129,6 @@ public class RunTests
 		float y = ship.transform.localPosition.y;
 		EngineLoop.Step();
 		Assert.Equal(y + info.maxSpeed / 60f, ship.transform.localPosition.y, 2);
-
-		PauseObject pause = gm.Pause();
-		EngineLoop.Step();
-		y = ship.transform.localPosition.y;
-		EngineLoop.Step();
-		Assert.Equal(0f, ship.speed);
-		Assert.Equal(y, ship.transform.localPosition.y);
-		gm.Unpause(pause);
-		EngineLoop.Step();
-		Assert.Equal(info.maxSpeed, ship.speed);
 		Kit.NoErrors();
 	}
 

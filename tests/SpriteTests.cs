@@ -4,28 +4,14 @@ using Xunit;
 
 public class SpriteTests
 {
-	const string Sheet = "Driller/Sprite/driller";
-	const int Oil = 40015, StartBooster = 40101, Critical = 40104, BoosterFlame = 40107;
-
-	// As a scene holds it: set up while inactive, so Awake loads the sheet through AF_STM.
-	static AF_SPRITE_ANI Ani(int id, bool loop)
-	{
-		GameObject go = new GameObject("Ani");
-		go.SetActive(false);
-		AF_SPRITE_ANI ani = go.AddComponent<AF_SPRITE_ANI>();
-		ani.m_mesh_name = Sheet;
-		ani.m_visual_id = id;
-		ani.m_isLoop = loop;
-		go.SetActive(true);
-		return ani;
-	}
+	static AF_SPRITE_ANI Ani(int id, bool loop) { return Make.Ani("Ani", null, id, loop); }
 
 	[Fact]
 	public void NonLoopingClipPausesAtItsEndAndChainsTheNextOnce()
 	{
 		Kit.Boot();
 		// start_booster: 45 frames at 30 fps, 1.5 s = 90 frames of the loop.
-		AF_SPRITE_ANI ani = Ani(StartBooster, false);
+		AF_SPRITE_ANI ani = Ani(Make.StartBooster, false);
 		Host.Frames(88);
 		Assert.False(ani.m_isPause);
 		Host.Frames(3);
@@ -34,16 +20,16 @@ public class SpriteTests
 		Host.Frames(10);
 		Assert.Equal(44, ani.GetFrameNum());
 
-		ani.SetAnimation(StartBooster);
-		ani.SetNextAnimation(Critical);
+		ani.SetAnimation(Make.StartBooster);
+		ani.SetNextAnimation(Make.Critical);
 		ani.m_isNextAuto = true;
 		Host.Frames(91);
-		Assert.Equal(Critical, ani.GetAnimationID());
+		Assert.Equal(Make.Critical, ani.GetAnimationID());
 		Assert.False(ani.m_isPause);
 		Assert.False(ani.m_isNextAuto);
 		// critical: 15 frames at 30 fps, then it pauses instead of chaining again.
 		Host.Frames(31);
-		Assert.Equal(Critical, ani.GetAnimationID());
+		Assert.Equal(Make.Critical, ani.GetAnimationID());
 		Assert.True(ani.m_isPause);
 		Kit.NoErrors();
 	}
@@ -58,17 +44,17 @@ public class SpriteTests
 		foreach (MeteorBlock b in blocks)
 			Assert.Equal(b.health, b.healthNumber.GetFrameNum());
 		// booster_flame: 10 frames at 30 fps.
-		AF_SPRITE_ANI ani = Ani(BoosterFlame, true);
+		AF_SPRITE_ANI ani = Ani(Make.BoosterFlame, true);
 		Host.Frames(25);
 		Assert.False(ani.m_isPause);
 		Assert.InRange(ani.GetFrameNum(), 1, 3);
 		ani.SetAnimation(12345);
-		Assert.Equal(Oil, ani.GetAnimationID());
+		Assert.Equal(Make.Oil, ani.GetAnimationID());
 		ani.SetAnimation("critical");
-		Assert.Equal(Critical, ani.GetAnimationID());
+		Assert.Equal(Make.Critical, ani.GetAnimationID());
 		ani.SetAnimation("nothing");
 		Assert.Equal("item_oil", ani.GetAnimationName());
-		Assert.Same(ani.m_ResData, AF_STM.I.GetResource_Sprite(ani, Sheet));
+		Assert.Same(ani.m_ResData, AF_STM.I.GetResource_Sprite(ani, Make.Sheet));
 		Assert.Null(AF_STM.I.GetResource_Sprite(ani, "Driller/Sprite/none"));
 		Kit.NoErrors();
 	}
@@ -95,7 +81,7 @@ public class SpriteTests
 	public void OneModuleClipBuildsAQuad()
 	{
 		GameManager gm = Kit.StartRun();
-		foreach (AF_SPRITE_ANI ani in new[] { gm.playerControl.sprite, Ani(Oil, true) })
+		foreach (AF_SPRITE_ANI ani in new[] { gm.playerControl.sprite, Ani(Make.Oil, true) })
 		{
 			Mesh mesh = ani.GetComponent<MeshFilter>().sharedMesh;
 			Assert.Equal(4, mesh.vertexCount);
@@ -123,7 +109,7 @@ public class SpriteTests
 	public void WidgetAlphaIsCopiedOntoTheAnimation()
 	{
 		Kit.Boot();
-		AF_SPRITE_ANI ani = Ani(Oil, true);
+		AF_SPRITE_ANI ani = Ani(Make.Oil, true);
 		ani.m_Color = new Color(1f, 0.5f, 0.25f, 1f);
 		NGUIAlphaToAF copy = ani.gameObject.AddComponent<NGUIAlphaToAF>();
 		copy.af = ani;

@@ -1,14 +1,13 @@
-// Replaces NGUI's tweens: UITweener runs from `from` to `to` over `duration` (after `delay`) in the
-// frame loop and disables itself when a Once tween ends; UIPlayTween plays a group of them.
+// Replaces NGUI's tweens: UITweener runs from `from` to `to` over `duration` in the frame loop
+// and disables itself when a Once tween ends; UIPlayTween plays a group of them.
 using System.Collections.Generic;
 using UnityEngine;
 
 public abstract class UITweener : MonoBehaviour
 {
-	public enum Style { Once, Loop, PingPong }
+	public enum Style { Once, PingPong }
 
 	public Style style = Style.Once;
-	public float delay;
 	public float duration = 1f;
 	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
@@ -16,29 +15,12 @@ public abstract class UITweener : MonoBehaviour
 	// Play state, not serialized (a clone starts afresh)
 	[System.NonSerialized] float mFactor;
 	[System.NonSerialized] float mDirection = 1f;
-	[System.NonSerialized] float mDelayLeft;
-	[System.NonSerialized] bool mStarted;
 
 	protected void Update()
 	{
 		float dt = Time.deltaTime;
-		if (!mStarted)
-		{
-			mStarted = true;
-			mDelayLeft = delay;
-		}
-		if (mDelayLeft > 0f)
-		{
-			mDelayLeft -= dt;
-			return;
-		}
-
 		mFactor += duration > 0f ? mDirection * dt / duration : mDirection;
-		if (style == Style.Loop)
-		{
-			if (mFactor > 1f || mFactor < 0f) mFactor -= Mathf.Floor(mFactor);
-		}
-		else if (style == Style.PingPong)
+		if (style == Style.PingPong)
 		{
 			if (mFactor > 1f) { mFactor = 2f - mFactor; mDirection = -mDirection; }
 			else if (mFactor < 0f) { mFactor = -mFactor; mDirection = -mDirection; }
@@ -59,7 +41,6 @@ public abstract class UITweener : MonoBehaviour
 
 	public void ResetToBeginning()
 	{
-		mStarted = false;
 		mFactor = mDirection < 0f ? 1f : 0f;
 		OnUpdate(mFactor);
 	}
@@ -109,13 +90,11 @@ public class TweenAlpha : UITweener
 	}
 }
 
-// Play(forward) plays the tweens of tweenGroup on tweenTarget (this object when unset; with its
-// children when includeChildren) and executes onFinished once all of them have stopped.
+// Play(forward) plays the tweens of tweenGroup on tweenTarget (this object when unset) and executes onFinished once all of them have stopped.
 public class UIPlayTween : MonoBehaviour
 {
 	public GameObject tweenTarget;
 	public int tweenGroup;
-	public bool includeChildren;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	[System.NonSerialized] List<UITweener> mPlaying;
@@ -123,7 +102,7 @@ public class UIPlayTween : MonoBehaviour
 	public void Play(bool forward)
 	{
 		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
-		UITweener[] tweens = includeChildren ? go.GetComponentsInChildren<UITweener>(true) : go.GetComponents<UITweener>();
+		UITweener[] tweens = go.GetComponents<UITweener>();
 		mPlaying = new List<UITweener>();
 		foreach (UITweener tw in tweens)
 		{

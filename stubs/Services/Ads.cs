@@ -1,8 +1,7 @@
 // Stand-in for the ad plugin (banner, interstitial, rewarded video): no ad is ever shown.
-// It records what the game asked for; a rewarded video always reports not shown.
+// Every ad, a rewarded video too, reports not shown.
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 public class AdResult
 {
@@ -23,18 +22,13 @@ public class AdsService
 
 public class BannerAd
 {
-	public bool Enabled;
-
-	public void SetEnable(bool _enable) { Enabled = _enable; }
+	public void SetEnable(bool _enable) { }
 }
 
 public class InterstitialAd
 {
-	public List<string> Requests = new List<string>();
-
 	public IEnumerator ProcessShow(string _placement, Action<AdResult> _complete)
 	{
-		Requests.Add(_placement);
 		yield return null;
 		if (_complete != null) _complete(new AdResult());
 	}
@@ -42,11 +36,8 @@ public class InterstitialAd
 
 public class RewardAd
 {
-	public List<string> Requests = new List<string>();
-
 	public IEnumerator ProcessShow(Action<AdResult> _complete, string _placement)
 	{
-		Requests.Add(_placement);
 		yield return null;
 		if (_complete != null) _complete(new AdResult());
 	}

@@ -1,6 +1,6 @@
 // Stand-ins for device plugins: the Admob test-device check (never passes by itself), the native
-// alert dialog and local notifications (NPBinding, recorded; a test answers the dialog with
-// NPBinding.UI.Answer), and VoxelBusters' share sheet (recorded).
+// alert dialog (a test answers it with NPBinding.UI.Answer), local notifications (recorded) and
+// VoxelBusters' share sheet (shows nothing).
 using System;
 using System.Collections.Generic;
 
@@ -21,8 +21,7 @@ public static class NPBinding
 
 public class NPUIService
 {
-	public string Title, Text;
-	public string[] Buttons;
+	public string Title;
 	Action<string> m_onClosed;
 
 	public bool IsShowing { get { return m_onClosed != null; } }
@@ -30,8 +29,6 @@ public class NPUIService
 	public void ShowAlertDialogWithMultipleButtons(string _title, string _text, string[] _buttons, Action<string> _onClosed)
 	{
 		Title = _title;
-		Text = _text;
-		Buttons = _buttons;
 		m_onClosed = _onClosed;
 	}
 
@@ -46,10 +43,9 @@ public class NPUIService
 
 public class NPNotificationService
 {
-	public bool PermissionRequested;
 	public List<string> Scheduled = new List<string>(); // "<seconds>:<text>"
 
-	public void RegisterNotificationTypes() { PermissionRequested = true; }
+	public void RegisterNotificationTypes() { }
 
 	public void ScheduleLocalNotification(string _text, int _afterSeconds) { Scheduled.Add(_afterSeconds + ":" + _text); }
 }
@@ -58,8 +54,6 @@ namespace VoxelBusters.Utility
 {
 	public static class Device
 	{
-		public static List<string> Shared = new List<string>();
-
-		public static void ShareCustom(string _text) { Shared.Add(_text); }
+		public static void ShareCustom(string _text) { }
 	}
 }

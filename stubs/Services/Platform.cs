@@ -4,7 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-public enum ServiceType { None, GooglePlay, GameCenter }
+public enum ServiceType { GooglePlay, GameCenter }
 
 public class AuthResult
 {

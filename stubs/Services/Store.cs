@@ -36,14 +36,12 @@ public class MolPayResult
 
 public class MolPayStoreManager
 {
-	public List<string> Payments = new List<string>();
 	bool m_nextSucceeds;
 
 	public void SetNextPaymentSucceeds() { m_nextSucceeds = true; }
 
 	public void BuyMolPinPay(int _amount, string _currency, Action<MolPayResult> _complete)
 	{
-		Payments.Add(_amount + " " + _currency);
 		MolPayResult r = new MolPayResult { IsSuccess = m_nextSucceeds, VirtualCurrencyAmount = m_nextSucceeds ? _amount : 0 };
 		m_nextSucceeds = false;
 		_complete(r);

@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy offer wall: showing a placement is only recorded; no currency is ever
+// Stand-in for the Tapjoy offer wall: showing a placement does nothing; no currency is ever
 // spent by it. OnSpendTapjoyCurrency is the event a test may raise through G.EventSystem.Raise.
 using System.Collections;
 using System.Collections.Generic;
@@ -11,11 +11,8 @@ public class OnSpendTapjoyCurrency
 
 public class TapjoyService
 {
-	public int Shown;
-
 	public IEnumerator ProcessShowPlacement(Transform _parent)
 	{
-		Shown++;
 		yield break;
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public Transform transform { get; }
 		public GameObject gameObject => this;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
@@ -39,14 +38,11 @@ namespace UnityEngine
 			if (was != activeInHierarchy) EngineLoop.ActiveChanged(this, !was);
 		}
 
-		public bool CompareTag(string tag) => this.tag == tag;
-
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(Type componentType)
 		{
 			foreach (RequireComponent r in componentType.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (Type q in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-					if (q != null && GetComponent(q) == null) AddComponent(q);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(componentType, true);
 			Attach(c);
 			return c;
@@ -117,8 +113,6 @@ namespace UnityEngine
 		public string tag { get { return go.tag; } set { go.tag = value; } }
 		public override string name { get { return go.name; } set { go.name = value; } }
 
-		public bool CompareTag(string tag) => go.tag == tag;
-		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public T[] GetComponents<T>() => go.GetComponents<T>();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => go.GetComponentInChildren<T>(includeInactive);
@@ -148,10 +142,8 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
 		public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(routine);
-		public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, routine);
 
 		public void Invoke(string methodName, float time) => EngineLoop.invokes.Add((this, methodName, EngineLoop.now + time));
-		public void CancelInvoke() => EngineLoop.invokes.RemoveAll(i => ReferenceEquals(i.mb, this));
 		public void CancelInvoke(string methodName) => EngineLoop.invokes.RemoveAll(i => ReferenceEquals(i.mb, this) && i.name == methodName);
 		public bool IsInvoking() => EngineLoop.invokes.Exists(i => ReferenceEquals(i.mb, this));
 		public bool IsInvoking(string methodName) => EngineLoop.invokes.Exists(i => ReferenceEquals(i.mb, this) && i.name == methodName);

@@ -24,13 +24,8 @@ namespace UnityEngine
 		internal static bool inFrame;
 		internal static double now, unscaledNow, fixedAcc;
 
-		// Exceptions thrown by scripts: the engine logs them and goes on; so does the loop (also Debug.LogError).
+		// Exceptions thrown by scripts: the engine logs them and goes on; so does the loop.
 		public static readonly List<Exception> Errors = new List<Exception>();
-
-		public static void Run(int frames)
-		{
-			for (int i = 0; i < frames; i++) Step();
-		}
 
 		public static void Step()
 		{
@@ -149,7 +144,6 @@ namespace UnityEngine
 		internal static void Report(Exception e)
 		{
 			if (Errors.Count < 1000) Errors.Add(e);
-			Debug.LogError(e);
 		}
 
 		// The parameterless overload, private ones and base classes included.
@@ -242,7 +236,7 @@ namespace UnityEngine
 			foreach (Component c in g.comps.ToArray())
 				if (c is MonoBehaviour mb)
 				{
-					if (!on) { Disable(mb); StopCoroutines(mb, null); }
+					if (!on) { Disable(mb); StopCoroutines(mb); }
 					else if (!mb.lcAwake) Wake(mb);
 					else Enable(mb);
 				}
@@ -296,7 +290,7 @@ namespace UnityEngine
 
 		static void End(MonoBehaviour mb)
 		{
-			StopCoroutines(mb, null);
+			StopCoroutines(mb);
 			invokes.RemoveAll(i => ReferenceEquals(i.mb, mb));
 			bool awake = mb.lcAwake;
 			Disable(mb);
@@ -341,10 +335,10 @@ namespace UnityEngine
 		}
 
 		// routine null: all of mb's coroutines.
-		internal static void StopCoroutines(MonoBehaviour mb, IEnumerator routine)
+		internal static void StopCoroutines(MonoBehaviour mb)
 		{
 			foreach (Coroutine c in coroutines.ToArray())
-				if (ReferenceEquals(c.owner, mb) && (routine == null || c.root == routine)) StopCoroutine(c);
+				if (ReferenceEquals(c.owner, mb)) StopCoroutine(c);
 		}
 	}
 
@@ -384,7 +378,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal readonly MonoBehaviour owner;
-		internal readonly IEnumerator root;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		internal object wait;
 		internal int frame;
@@ -394,7 +387,6 @@ namespace UnityEngine
 		internal Coroutine(MonoBehaviour owner, IEnumerator root)
 		{
 			this.owner = owner;
-			this.root = root;
 			stack.Push(root);
 		}
 

@@ -22,7 +22,6 @@ namespace UnityEngine
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		static bool Dead(Object o) => (object)o == null || o.destroyed;
-		public static implicit operator bool(Object exists) => !Dead(exists);
 		public static bool operator ==(Object x, Object y) => Dead(x) || Dead(y) ? Dead(x) && Dead(y) : ReferenceEquals(x, y);
 		public static bool operator !=(Object x, Object y) => !(x == y);
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -67,7 +66,6 @@ namespace UnityEngine
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Instantiate((Object)original, parent);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
 		static Object Clone(Object original, Transform parent, bool stays, bool place, Vector3 pos, Quaternion rot)
 		{
@@ -182,11 +180,9 @@ namespace UnityEngine
 	public class TextAsset : Object
 	{
 		readonly byte[] data;
-		public TextAsset() : this("") { }
 		public TextAsset(string text) : this(Encoding.UTF8.GetBytes(text)) { }
 		internal TextAsset(byte[] data) { this.data = data; }
 		public string text => new StreamReader(new MemoryStream(data), Encoding.UTF8).ReadToEnd();
-		public byte[] bytes => data;
 	}
 
 	public class Texture : Object
@@ -208,23 +204,15 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
 	public sealed class RequireComponent : Attribute
 	{
-		public Type m_Type0, m_Type1, m_Type2;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
 	}
 	public sealed class ExecuteInEditMode : Attribute { }
 	public sealed class SerializeField : Attribute { }
-	public sealed class HideInInspector : Attribute { }
 	public sealed class RangeAttribute : Attribute
 	{
 		public readonly float min, max;
 		public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-	}
-	public sealed class HeaderAttribute : Attribute
-	{
-		public readonly string header;
-		public HeaderAttribute(string header) { this.header = header; }
 	}
 	public sealed class TooltipAttribute : Attribute
 	{

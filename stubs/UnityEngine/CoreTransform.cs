@@ -29,7 +29,6 @@ namespace UnityEngine
 		public Vector3 lossyScale => m_parent == null ? ls : Mul(m_parent.lossyScale, ls);
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (ReferenceEquals(p, m_parent)) return;

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: audio. Plays nothing; Play sets isPlaying, Stop clears it.
+// Stand-in for the Unity engine: audio. Plays nothing; Play sets isPlaying.
 
 namespace UnityEngine
 {
@@ -6,6 +6,5 @@ namespace UnityEngine
 	{
 		public bool isPlaying { get; private set; }
 		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
 	}
 }

@@ -19,7 +19,6 @@ namespace UnityEngine
 	public class Collision2D
 	{
 		public Collider2D collider;
-		public Collision2D() { }
 		public Collision2D(Collider2D collider) { this.collider = collider; }
 		public GameObject gameObject => collider.gameObject;
 		public Transform transform => collider.transform;

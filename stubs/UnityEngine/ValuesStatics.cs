@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the static services (Random, Debug, PlayerPrefs, Input, Screen,
 // Application, QualitySettings, JsonUtility). Input, Screen and Application are set by the driver.
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Encodings.Web;
@@ -27,11 +26,10 @@ namespace UnityEngine
 
 	public static class Debug
 	{
-		public static bool Verbose;
 		public static bool isDebugBuild => true;
-		public static void Log(object message) { if (Verbose) Console.WriteLine(message); }
-		public static void LogWarning(object message) { if (Verbose) Console.WriteLine("Warning: " + message); }
-		public static void LogError(object message) { if (Verbose) Console.WriteLine("Error: " + message); }
+		public static void Log(object message) { }
+		public static void LogWarning(object message) { }
+		public static void LogError(object message) { }
 	}
 
 	// In memory only.
@@ -67,7 +65,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => button == 0 && mouseDown;
 		public static int touchCount => touches.Length;
 		public static Touch GetTouch(int index) => new Touch { position = touches[index] };
-		public static bool GetKey(KeyCode key) => keys.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
 
 		// Driver side. The mouse (button 0) and touches hold until set again; a press that goes
@@ -79,7 +76,7 @@ namespace UnityEngine
 			mousePos = position;
 		}
 		public static void SetTouches(params Vector2[] positions) { touches = positions ?? new Vector2[0]; }
-		// Down (GetKey and GetKeyDown) for the current frame only.
+		// Down (GetKeyDown) for the current frame only.
 		public static void PressKey(KeyCode key) { keys.Add(key); }
 
 		// Called by the loop at the end of each frame.
