@@ -47,8 +47,7 @@ public class STM : Singleton<STM>
 
 	public void ShowToast(string _text, string _icon)
 	{
-		GameObject go = Instantiate(Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupToast")) as GameObject;
-		go.GetComponent<ScriptPopupToast>().m_textLabel.text = _text;
+		Make_Popup("PopupToast", null).GetComponent<ScriptPopupToast>().m_textLabel.text = _text;
 	}
 
 	// Server replies that no screen handles: a lost server or a refused request becomes a notice.

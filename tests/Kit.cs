@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -51,5 +52,34 @@ static class Kit
 	public static void NoErrors()
 	{
 		Assert.Empty(EngineLoop.Errors);
+	}
+
+	public static void Ready(ScriptPopupBase p)
+	{
+		Until(() => p.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+	}
+
+	static IEnumerator Flag(IEnumerator e, bool[] done)
+	{
+		yield return e;
+		done[0] = true;
+	}
+
+	// Runs the coroutine on the game's coroutine host until it ends.
+	public static void Run(IEnumerator e)
+	{
+		bool[] done = { false };
+		G.App.StartCoroutine(Flag(e, done));
+		Until(() => done[0]);
+	}
+
+	// Connects to the server stand-in, makes an account when join, and signs in.
+	public static void Connect(bool join)
+	{
+		Net_ST.I.Connect(true, null);
+		Until(() => Net_ST.I.Get_State() == SOCKET_STATE.MSGREADY);
+		if (join)
+			Run(Net_ST.I.QUICK_JOIN(null));
+		Run(Net_ST.I.QUICK_LOGIN(null));
 	}
 }

@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
@@ -11,32 +10,10 @@ public class NetTests
 		public void Event(MSG_TYPE _type, MSG_paser _msg) { Got.Add(_type + " " + _msg.GetText()); }
 	}
 
-	static IEnumerator Flag(IEnumerator e, bool[] done)
-	{
-		yield return e;
-		done[0] = true;
-	}
-
-	static void Run(IEnumerator e)
-	{
-		bool[] done = { false };
-		G.App.StartCoroutine(Flag(e, done));
-		Kit.Until(() => done[0]);
-	}
-
 	static GameServer Server()
 	{
 		Kit.Boot("game_scene");
 		return Host.StartServer();
-	}
-
-	static void Connect(bool join)
-	{
-		Net_ST.I.Connect(true, null);
-		Kit.Until(() => Net_ST.I.Get_State() == SOCKET_STATE.MSGREADY);
-		if (join)
-			Run(Net_ST.I.QUICK_JOIN(null));
-		Run(Net_ST.I.QUICK_LOGIN(null));
 	}
 
 	static string Uid { get { return PlayerPrefs.GetString("LOGIN_UID"); } }
@@ -47,14 +24,14 @@ public class NetTests
 		GameServer s = Server();
 		try
 		{
-			Connect(true);
+			Kit.Connect(true);
 			DataManager dm = DataManager.Instance;
 			dm.bestScore = 900;
 			dm.weeklyBestScore = 400;
 			dm.StartInfo.mineralUpgrade = 3;
 			dm.CharacterUnlockInfo.AddCharacterIndex(2);
 			Net_ST.I.INVEN_GEM = 55;
-			Run(dm.SaveAllNetworkData());
+			Kit.Run(dm.SaveAllNetworkData());
 			Assert.Equal(900, G.Platform.Game.Scores["leaderboard_player_score"]);
 			string uid = Uid;
 			s.Accounts[uid]["nick"] = "Kim";
@@ -62,8 +39,8 @@ public class NetTests
 			Kit.Boot("game_scene");
 			G.BuildSettings.ServerPort = s.Port;
 			PlayerPrefs.SetString("LOGIN_UID", uid);
-			Connect(false);
-			Run(DataManager.Instance.LoadAllNetworkData());
+			Kit.Connect(false);
+			Kit.Run(DataManager.Instance.LoadAllNetworkData());
 			dm = DataManager.Instance;
 			Assert.Equal(new[] { 900, 400, 3, 55 }, new[] { dm.bestScore, dm.weeklyBestScore, dm.StartInfo.mineralUpgrade, Net_ST.I.INVEN_GEM });
 			Assert.Equal(new List<int> { 2 }, dm.CharacterUnlockInfo.characterIndexes);
@@ -80,14 +57,14 @@ public class NetTests
 		GameServer s = Server();
 		try
 		{
-			Connect(true);
+			Kit.Connect(true);
 			DataManager dm = DataManager.Instance;
 			dm.bestScore = -5;
 			dm.weeklyBestScore = 9;
 			dm.StartInfo.mineralUpgrade = 4;
 			Net_ST.I.INVEN_GEM = 7;
 			STD.I.m_myNick = "Lee";
-			Run(dm.LoadAllNetworkData());
+			Kit.Run(dm.LoadAllNetworkData());
 			Assert.Equal(new[] { 0, 0, 1, 7 }, new[] { dm.bestScore, dm.weeklyBestScore, dm.StartInfo.mineralUpgrade, Net_ST.I.INVEN_GEM });
 			Assert.Equal(new List<int> { 0 }, dm.CharacterUnlockInfo.characterIndexes);
 			Assert.Equal(new List<int> { 0 }, JsonUtility.FromJson<CharacterUnlockData>(s.Accounts[Uid]["character"]).characterIndexes);
@@ -104,17 +81,17 @@ public class NetTests
 		GameServer s = Server();
 		try
 		{
-			Connect(true);
+			Kit.Connect(true);
 			s.Accounts[Uid]["score_best"] = "300";
 			DataManager dm = DataManager.Instance;
 			dm.bestScore = 500;
-			Run(dm.LoadAllNetworkData());
+			Kit.Run(dm.LoadAllNetworkData());
 			Assert.Equal(500, dm.bestScore);
 			Assert.Equal("500", s.Accounts[Uid]["score_best"]);
 			Assert.Equal(500, G.Platform.Game.Scores["leaderboard_player_score"]);
 
 			dm.bestScore = 100;
-			Run(dm.LoadAllNetworkData());
+			Kit.Run(dm.LoadAllNetworkData());
 			Assert.Equal(500, dm.bestScore);
 			Assert.Equal("500", s.Accounts[Uid]["score_best"]);
 			Kit.NoErrors();
@@ -129,13 +106,13 @@ public class NetTests
 		try
 		{
 			Listener l = new Listener();
-			Connect(false);
+			Kit.Connect(false);
 			Net_ST.I.Call_InvenMoney(l);
 			Kit.Until(() => l.Got.Count == 1);
 			Assert.Equal("INVEN_MONEY not_login", l.Got[0]);
 
-			Run(Net_ST.I.QUICK_JOIN(null));
-			Run(Net_ST.I.QUICK_LOGIN(null));
+			Kit.Run(Net_ST.I.QUICK_JOIN(null));
+			Kit.Run(Net_ST.I.QUICK_LOGIN(null));
 			Net_ST.I.Call_PrivateValAdd(l, "gem", 15);
 			Net_ST.I.Call_InvenMoney(l);
 			Kit.Until(() => l.Got.Count == 3);
@@ -152,7 +129,7 @@ public class NetTests
 		GameServer s = Server();
 		try
 		{
-			Connect(true);
+			Kit.Connect(true);
 			s.Stop();
 			Kit.Until(() => Net_ST.I.Get_State() == SOCKET_STATE.DISCONNECT);
 
@@ -162,8 +139,8 @@ public class NetTests
 			Assert.Equal("SERVER_NOTFOUND ", l.Got[0]);
 			Assert.Equal(SOCKET_STATE.DISCONNECT, Net_ST.I.Get_State());
 			Net_ST.I.INVEN_GEM = 4;
-			Run(DataManager.Instance.SaveGem());
-			Run(DataManager.Instance.LoadAllNetworkData());
+			Kit.Run(DataManager.Instance.SaveGem());
+			Kit.Run(DataManager.Instance.LoadAllNetworkData());
 			Assert.Equal(4, Net_ST.I.INVEN_GEM);
 			Assert.Single(l.Got);
 			Kit.NoErrors();

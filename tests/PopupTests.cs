@@ -23,8 +23,6 @@ public class PopupTests
 
 	static T Popup<T>(out GameObject shadow) where T : MonoBehaviour { return PopupPrefabs.Popup<T>(typeof(T).Name, parent, out shadow); }
 
-	static void Ready(ScriptPopupBase p) { Kit.Until(() => p.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH); }
-
 	[Fact]
 	public void OkAndYesDeliverTheirReturnAndGoAfterTheCloseTween()
 	{
@@ -36,7 +34,7 @@ public class PopupTests
 		Assert.Equal("X", ok.m_textLabel.text);
 		ok.Button_OK(); // still opening: ignored
 		Assert.Null(sink.got);
-		Ready(ok);
+		Kit.Ready(ok);
 		ok.Button_OK();
 		Assert.Equal("r1", sink.got);
 		Host.Frames(2);
@@ -45,7 +43,7 @@ public class PopupTests
 
 		ScriptPopupYesNo no = STM.I.PopupYesNo(sink, parent, "T", "X", "Got", "r2").GetComponent<ScriptPopupYesNo>();
 		ScriptPopupYesNo yes = STM.I.PopupYesNo(sink, parent, "T", "X", "Got", "r3").GetComponent<ScriptPopupYesNo>();
-		Ready(yes);
+		Kit.Ready(yes);
 		yes.Button_Yes();
 		Assert.Equal("r3", sink.got);
 		no.Button_No();
@@ -64,7 +62,7 @@ public class PopupTests
 		Input.PressKey(KeyCode.Escape);
 		Host.Frames(1);
 		Assert.Equal(ScriptPopupBase.UI_STATE.CREATED, ok.m_UI_SATATE);
-		Ready(yn);
+		Kit.Ready(yn);
 		Input.PressKey(KeyCode.Escape);
 		Host.Frames(1);
 		Assert.Equal("ok", sink.got); // back on OK is OK, on yes/no it is No

@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using LitJson;
@@ -9,27 +8,15 @@ using Xunit;
 public class ShopTests : IDisposable
 {
 	GameServer server;
-	static bool loggedIn;
 
 	public void Dispose() { if (server != null) server.Stop(); }
-
-	static IEnumerator Login()
-	{
-		yield return Net_ST.I.QUICK_JOIN(null);
-		yield return Net_ST.I.QUICK_LOGIN(null);
-		loggedIn = true;
-	}
 
 	// The scene with a signed-in account on a fresh server; returns that account.
 	Dictionary<string, string> Online(string scene)
 	{
 		Kit.Boot(scene);
 		server = Host.StartServer();
-		Net_ST.I.Connect(true, null);
-		Kit.Until(() => Net_ST.I.Get_State() == SOCKET_STATE.MSGREADY);
-		loggedIn = false;
-		G.App.StartCoroutine(Login());
-		Kit.Until(() => loggedIn);
+		Kit.Connect(true);
 		return server.Accounts.Values.Single();
 	}
 
@@ -61,7 +48,7 @@ public class ShopTests : IDisposable
 		m.AskUpgrade();
 		ScriptPopupYesNo ask = Top<ScriptPopupYesNo>();
 		Assert.Equal("Get Score\r\n4 ▶ 5", ask.m_textLabel.text);
-		Kit.Until(() => ask.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+		Kit.Ready(ask);
 		ask.Button_Yes();
 		Assert.Equal(5, DataManager.Instance.StartInfo.mineralUpgrade);
 		Assert.Equal(80, Net_ST.I.INVEN_GEM);
@@ -75,7 +62,7 @@ public class ShopTests : IDisposable
 		ScriptPopupYesNo broke = Top<ScriptPopupYesNo>();
 		Assert.Equal("별 부족", broke.m_titleLabel.text);
 		Assert.Equal(102, broke.GetComponent<UIPanel>().depth);
-		Kit.Until(() => broke.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+		Kit.Ready(broke);
 		broke.Button_Yes();
 		ScriptPopupShopLite shop = Top<ScriptPopupShopLite>();
 		Assert.Equal(103, shop.GetComponent<UIPanel>().depth);
@@ -152,7 +139,7 @@ public class ShopTests : IDisposable
 			"{\"a\":{\"name\":\"Gems\",\"buy_gem\":30,\"buy_gold\":0,\"buy_heart\":0,\"date_limite\":\"2026-12-25[10]\",\"cost_per\":20,\"img_url\":\"img\"}," +
 			"\"c\":{\"name\":\"Free\",\"buy_gem\":0,\"buy_gold\":0,\"buy_heart\":0,\"date_limite\":\"2026-01-05[00]\",\"cost_per\":0,\"img_url\":\"img\"}}";
 		ScriptPopupYesNo ask = GameManager.Instance.OutOfMoneyPopup(1).GetComponent<ScriptPopupYesNo>();
-		Kit.Until(() => ask.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+		Kit.Ready(ask);
 		ask.Button_Yes();
 		ScriptPopupShopLite shop = Top<ScriptPopupShopLite>();
 		Kit.Until(() => shop.m_shop_0_item_table.GetComponentsInChildren<UITexture>().Length > 0);

@@ -194,6 +194,9 @@ namespace UnityEngine
 	public class Texture2D : Texture
 	{
 		public Texture2D(int width, int height) { this.width = width; this.height = height; }
+
+		// A big-endian int of a PNG header (width at 16, height at 20).
+		internal static int BigEndian(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
 	}
 
 	public class Sprite : Object

@@ -77,12 +77,11 @@ namespace UnityEngine
 			else if (png)
 			{
 				byte[] b = File.ReadAllBytes(file);
-				o = new Texture2D(b.Length >= 24 ? BE(b, 16) : 0, b.Length >= 24 ? BE(b, 20) : 0) { name = name };
+				o = new Texture2D(b.Length >= 24 ? Texture2D.BigEndian(b, 16) : 0, b.Length >= 24 ? Texture2D.BigEndian(b, 20) : 0) { name = name };
 			}
 			else o = new TextAsset(File.ReadAllBytes(file)) { name = name };
 			return cache[key] = o;
 		}
-		static int BE(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
 
 		// Prefab assets are marked destroyed so that nothing keeps using one from before.
 		internal static void Clear()

@@ -50,10 +50,9 @@ namespace UnityEngine
 				if (tex != null) return tex;
 				byte[] b = bytes;
 				bool png = b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G';
-				return tex = png ? new Texture2D(BE(b, 16), BE(b, 20)) : new Texture2D(8, 8);
+				return tex = png ? new Texture2D(Texture2D.BigEndian(b, 16), Texture2D.BigEndian(b, 20)) : new Texture2D(8, 8);
 			}
 		}
-		static int BE(byte[] b, int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
 
 		public void Dispose() { }
 	}
