@@ -236,7 +236,7 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 	{
 		// Loading the same path again does nothing; callers that need a forced reload clear
 		// m_mesh_name_back first, as SetVisualID does.
-		if (m_mesh_name_back == m_mesh_name)
+		if (m_mesh_name_back == _filePath)
 		{
 			return;
 		}
@@ -308,7 +308,7 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 			Debug.LogError ("제네시스 바이너리 빌드 파일이 없음 : " + _filePath);
 		}
 
-		m_mesh_name_back = m_mesh_name;
+		m_mesh_name_back = _filePath;
 	}
 
 	public bool IsEmpty()
@@ -919,9 +919,8 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 				break;
 			case 3:	//PROC_BACKLOOP:
 				// Mode 3 ping-pongs over a period of 2n-2 steps, mirroring the upper half back
-				// down. With n = 4 the period is 6, so step 4 maps to 8-4-2 = 2; n = 1 makes the
-				// period 0 and throws.
-				_target = (_overFrame / _3) % (_2 * 2 - 2);
+				// down. With n = 4 the period is 6, so step 4 maps to 8-4-2 = 2; n = 1 holds frame 0.
+				_target = (_overFrame / _3) % Mathf.Max(_2 * 2 - 2, 1);
 				if (_target >= _2) {
 					_target = (_2 * 2) - _target - 2;
 				}

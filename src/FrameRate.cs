@@ -11,8 +11,7 @@ public class FrameRate : MonoBehaviour
 			Application.targetFrameRate = frameRate;
 			QualitySettings.vSyncCount = 1;	//vsyncCount =1번당 1 프레임, vsyncCount 0번시 targetFrame으로 작동
 		} else {
-			// -1 restores the platform default rate once vSyncCount 0 stops pacing frames.
-			Application.targetFrameRate = -1;
+			Application.targetFrameRate = frameRate;
 			QualitySettings.vSyncCount = 0;
 		}
 	}

@@ -751,17 +751,18 @@ public class MapGenerator : Singleton<MapGenerator>
                     if (line.meteors[i].hp == -1)
                     {
                         // A partial wave line takes a random part of the lane's remaining budget,
-                        // scaled by player HP as a percentage, and subtracts it so later lines in
-                        // the wave get less; e.g. budget 60, roll 30, HP 10 gives 3 hp.
-                        int count = UnityEngine.Random.Range(1, line.waveData.wallTotal[i]);
-                        count = (int)(count / 100f * playerSpaceHp);
+                        // scaled by player HP as a percentage, and subtracts the part it took so
+                        // later lines in the wave get less; e.g. budget 60, roll 30, HP 10 gives
+                        // 3 hp and leaves 30.
+                        int roll = UnityEngine.Random.Range(1, line.waveData.wallTotal[i]);
+                        int count = (int)(roll / 100f * playerSpaceHp);
                         // Scaling can round down to zero; a block always keeps at least 1 hp.
                         if (count == 0)
                         {
                             count = 1;
                         }
 
-                        line.waveData.wallTotal[i] -= count;
+                        line.waveData.wallTotal[i] -= roll;
                         line.meteors[i].hp = count;
                     }
                 }

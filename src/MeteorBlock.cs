@@ -41,8 +41,7 @@ public class MeteorBlock : MonoBehaviour {
     bool crackSecondPlayed = false;
 
     /// <summary>
-    /// Resets a pooled block for reuse. Crack flags, firstHit and starRecieved are not reset here,
-    /// so they carry over from the block's previous use.
+    /// Resets a pooled block for reuse, crack flags, firstHit and starRecieved included.
     /// </summary>
     public void InitializeBlock(int health, BLOCK_COLOR type)
     {
@@ -115,6 +114,8 @@ public class MeteorBlock : MonoBehaviour {
 
         healthAtStart = health;
         starGain = 0;
+        starRecieved = 0;
+        firstHit = crackFirstPlayed = crackSecondPlayed = false;
 
         bool canTakeStar = whenChangeToStar.IsConsuming;
 
@@ -374,12 +375,13 @@ public class MeteorBlock : MonoBehaviour {
             int damagePerStar = healthAtStart / (star+1);
 
             // starRecieved only moves forward, and only as far as the highest threshold already
-            // passed.
+            // passed; each threshold passed plays one star gain effect.
             for (int i = starRecieved; i < star; ++i)
             {
                 if ((i + 1) * damagePerStar < healthAtStart - health)
                 {
                     starRecieved = i + 1;
+                    ++starGain;
                 }
             }
         }
@@ -404,6 +406,9 @@ public class MeteorBlock : MonoBehaviour {
     /// </summary>
     public void OnHealthZero(bool isInstanceDestruction = false)
     {
+        // Also when a missile or the booster calls this directly, Update hides the block once the
+        // explosion ends.
+        healthZeroCalled = true;
         sprite.enabled = false;
         
         Shake(false);

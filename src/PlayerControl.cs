@@ -68,10 +68,9 @@ public class PlayerControl : MonoBehaviour
 
     private Vector2 leftTopHit, rightBottomHit, leftBottomHit, rightTopHit;
     /// <summary>
-    /// Scales screen-pixel drag distance to a 720-wide layout. The field initializer reads
-    /// Screen.width once, when the component is constructed.
+    /// Scales screen-pixel drag distance to a 720-wide layout, read from the current Screen.width.
     /// </summary>
-    private float screenRatio = 720.0f / Screen.width;
+    private float screenRatio { get { return 720.0f / Screen.width; } }
 
     [Range(0f, 1f)]
     public float smoothTime = 0.1f;
@@ -695,13 +694,12 @@ public class PlayerControl : MonoBehaviour
             {
                 x_pos = this.transform.localPosition.x;
                 startingPos = v;
+                previousInputPosition = v;
                 mouseDragging = true;
             }
             else
             {
                 // Tilt is the per-frame horizontal pointer delta times 2, clamped to ±90 degrees.
-                // previousInputPosition is only updated from the second frame of a drag, so the
-                // first tilt uses the value left from the previous drag.
                 float tempRotation = (previousInputPosition.x - v.x) * 2;
                 if (tempRotation > 90)
                 {
@@ -737,6 +735,7 @@ public class PlayerControl : MonoBehaviour
             {
                 x_pos = this.transform.localPosition.x;
                 startingPos = v;
+                previousTouch = v;
                 dragging = true;
             }
             else

@@ -281,6 +281,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 		if (_msg.NextToken() != "skeleton_json")
 		{
 			Debug.LogError("네트워크 에러 Check_SK_json : 원하지않는값 전달");
+			yield break;
 		}
 
 		STD.I.m_skeleton_json = _msg.NextToken();
@@ -330,9 +331,9 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
 		Debug.Log("[ver_and]:" + _msg.GetText());
 
-		// The second token is parsed as an integer, and a non-numeric reply throws here. The
-		// server value is also stored in STD for other scenes.
-		int _server_ver  = STD.I.m_server_app_ver = int.Parse(_msg.NextToken());
+		// The second token is parsed as an integer; a non-numeric reply counts as 0, so no update
+		// is asked and sign-in follows. The server value is also stored in STD for other scenes.
+		int _server_ver  = STD.I.m_server_app_ver = int.TryParse(_msg.NextToken(), out int _ver) ? _ver : 0;
 
 		// An update is needed only when the server number is strictly larger; equal or older
 		// client versions go on to sign-in.

@@ -210,9 +210,9 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         }
         m_dic_Package.Clear();
 
-        try
+        foreach (var package in DIC_JSON_PAKAGE_DB.Keys)
         {
-            foreach (var package in DIC_JSON_PAKAGE_DB.Keys)
+            try
             {
                 int _type = 0;
                 int _price = 0;
@@ -280,12 +280,13 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 
                 row_package.SetActive(true);
             }
+            catch (System.Exception e)
+            {
+                // A package with a missing field or a bad date is skipped; the others are still shown.
+                Debug.LogError("SetLayout 에러:" + e.Message);
+                continue;
+            }
 
-        }
-        catch (System.Exception e)
-        {
-            Debug.LogError("SetLayout 에러:" + e.Message);
-            return;
         }
 
 
@@ -454,7 +455,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
             {
                 texture.mainTexture = www.texture;
                 m_tableRepaint = true;
-                Net_ST.I.eventImage.Add(url, www.texture);
+                Net_ST.I.eventImage[url] = www.texture;
             }
 		}
 
@@ -544,6 +545,11 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         this.GetComponent<UIPlayTween>().Play(true);
 
         Debug.Log("상점라이트 닫기 요청");
+    }
+
+    void OnDestroy()
+    {
+        G.EventSystem.UnregisterListenerAll( this );
     }
 
     public void Closed()

@@ -81,7 +81,8 @@ public class ScriptPopupText : MonoBehaviour
         Close();
 
         m_Ok_return = m_Ok_return + "|" + m_textInput.GetComponent<UIInput>().value;
-        eventBtn.Execute();
+        if (eventBtn != null)
+            eventBtn.Execute();
 
     }
 

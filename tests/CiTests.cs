@@ -43,6 +43,19 @@ public class CiTests
 	}
 
 	[Fact]
+	public void UnreadableServerVersionStillSignsIn()
+	{
+		GameServer s = Ci("soon");
+		try
+		{
+			Ready<ScriptPopupPolicy>();
+			Assert.Single(s.Accounts);
+			Kit.NoErrors();
+		}
+		finally { s.Stop(); }
+	}
+
+	[Fact]
 	public void NewPlayerIsCreatedAndLoggedInThenAsked()
 	{
 		GameServer s = Ci();

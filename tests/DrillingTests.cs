@@ -253,8 +253,9 @@ public class DrillingTests
 		Assert.False(b.frontCollider.enabled);
 		Kit.Until(() => Gems == gems + 1);
 		Kit.Until(() => GameObject.Find("Missile(Clone)") == null, 130);
-		// a block's side walls are kept
+		// a block's side walls are kept; the broken block goes once its explosion ends
 		Assert.True(kept.sideColliders[0] != null);
+		Assert.False(b.gameObject.activeSelf);
 		Assert.Equal(gems + 1, Gems);
 		Kit.NoErrors();
 	}

@@ -158,7 +158,48 @@ public class RunTests
 		drag(100);
 		drag(300);
 		Assert.Equal(-255f, ship.localPosition.x, 3);
+
+		// A new screen width holds from the next drag: 720 / 720 * 50 / 100.
+		Screen.width = 720;
+		Input.SetMouse(false, Vector3.zero);
+		EngineLoop.Step();
+		drag(100);
+		drag(300);
+		Assert.Equal(-155f, ship.localPosition.x, 3);
 		Kit.NoErrors();
+	}
+
+	[Fact]
+	public void WaveWallsSpendTheirLaneBudgetOnce()
+	{
+		GameManager gm = Kit.StartRun();
+		gm.playerControl.health = 10;
+		WaveGeneratingProcessData wave = new WaveGeneratingProcessData { wallTotal = new[] { 60, 60, 60, 60, 60 } };
+		LineData partial = new LineData { isWave = true, waveData = wave };
+		LineData full = new LineData { isWave = true, waveData = wave };
+		for (int i = 0; i < 5; ++i)
+		{
+			partial.meteors[i].hp = i == 0 ? 0 : -1;
+			full.meteors[i].hp = -1;
+		}
+		Func<int> hp = () => UnityEngine.Object.FindObjectsOfType<MeteorBlock>().Sum(b => b.health);
+		int before = hp();
+		MapGenerator.Instance.GenerateLine(partial, 30);
+		MapGenerator.Instance.GenerateLine(full, 31);
+		// The walls of a lane share its budget scaled by the ship's life: 60 / 100 * 10 a lane.
+		Assert.InRange(hp() - before, 5, 30);
+		Kit.NoErrors();
+	}
+
+	[Fact]
+	public void FrameRateIsTheTargetWithoutVsync()
+	{
+		Kit.Boot();
+		GameObject go = Make.Obj("FrameRate", null, 0, 0, null, false);
+		go.AddComponent<FrameRate>().frameRate = 30;
+		go.SetActive(true);
+		Assert.Equal(30, Application.targetFrameRate);
+		Assert.Equal(0, QualitySettings.vSyncCount);
 	}
 
 	[Fact]

@@ -81,7 +81,11 @@ public class SpriteTests
 	public void OneModuleClipBuildsAQuad()
 	{
 		GameManager gm = Kit.StartRun();
-		foreach (AF_SPRITE_ANI ani in new[] { gm.playerControl.sprite, Ani(Make.Oil, true) })
+		AF_SPRITE_ANI oil = Ani(Make.Oil, true);
+		// A back-and-forth tag over one frame (mode 3, 1 frame, step 1) holds that frame.
+		AF_STM.I.GetResource_Sprite(oil, Make.Sheet).animations_id[Make.Oil].LAYER_ARRAY[0].TICK_ARRAY[0].TagFRAME = 3001001;
+		Host.Frames(2);
+		foreach (AF_SPRITE_ANI ani in new[] { gm.playerControl.sprite, oil })
 		{
 			Mesh mesh = ani.GetComponent<MeshFilter>().sharedMesh;
 			Assert.Equal(4, mesh.vertexCount);
