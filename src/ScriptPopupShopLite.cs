@@ -284,7 +284,6 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
             {
                 // A package with a missing field or a bad date is skipped; the others are still shown.
                 Debug.LogError("SetLayout 에러:" + e.Message);
-                continue;
             }
 
         }
