@@ -558,7 +558,7 @@ public class DataManager : Singleton<DataManager>
         // keeping the old value.
         float.TryParse(missile[1], out missileInfo.speed);
         float.TryParse(missile[2], out missileInfo.duration);
-        float.TryParse(missile[3], out missileInfo.x_sacle);
+        float.TryParse(missile[3], out missileInfo.x_scale);
         float.TryParse(missile[4], out missileInfo.y_scale);
         int.TryParse(missile[5], out missileInfo.gen_line_min);
         int.TryParse(missile[6], out missileInfo.gen_line_max);

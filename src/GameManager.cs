@@ -47,7 +47,7 @@ public class GameManager : Singleton<GameManager> {
 	/// Pause tokens: the game counts as paused while any token is held, so several overlapping
 	/// popups can pause without clearing each other's pause.
 	/// </summary>
-	private List<PauseObject> puaseList = new List<PauseObject>();
+	private List<PauseObject> pauseList = new List<PauseObject>();
 
 	public Sprite[] blockSprites;
 
@@ -56,7 +56,7 @@ public class GameManager : Singleton<GameManager> {
 	private GameObject pauseUI;
 	private GameObject shopUI;
 	private GameObject criticalPrefab;
-	private GameObject EatPrefab;
+	private GameObject eatPrefab;
 	private GameObject starBoomPrefab;
 
 	//update 수행 여부
@@ -71,7 +71,7 @@ public class GameManager : Singleton<GameManager> {
 	/// <summary>
 	/// True while at least one PauseObject from Pause() has not been returned to Unpause().
 	/// </summary>
-	public bool isPaused { get { return (puaseList.Count > 0); } }
+	public bool isPaused { get { return (pauseList.Count > 0); } }
 	
 	/// <summary>
 	/// Handle the process of get pause object.
@@ -81,7 +81,7 @@ public class GameManager : Singleton<GameManager> {
 		// Each call hands out a new token. The caller must pass that same token to Unpause, or the
 		// game stays paused.
 		PauseObject r = new PauseObject ();
-		puaseList.Add (r);
+		pauseList.Add (r);
 
 		return r;
 	}
@@ -94,7 +94,7 @@ public class GameManager : Singleton<GameManager> {
 	{
 		// Removing a token that is not in the list does nothing, so a second Unpause with the same
 		// token is harmless.
-		puaseList.Remove (obj);
+		pauseList.Remove (obj);
 	}
 
 	/// <summary>
@@ -339,7 +339,7 @@ public class GameManager : Singleton<GameManager> {
 
 
 	
-	public void CancleVibration()
+	public void CancelVibration()
 	{
 		if (Application.platform != RuntimePlatform.Android)
 			return;
@@ -418,7 +418,7 @@ public class GameManager : Singleton<GameManager> {
 
 		pauseUI = Resources.Load<GameObject> ("Prefabs/DrillerPrefabs/UI/UI_PopupPause");
 
-		EatPrefab = Resources.Load<GameObject> ("Prefabs/DrillerPrefabs/EatParticle");
+		eatPrefab = Resources.Load<GameObject> ("Prefabs/DrillerPrefabs/EatParticle");
 
 		starBoomPrefab = Resources.Load<GameObject> ("Prefabs/DrillerPrefabs/StarBoom");
 
@@ -462,7 +462,7 @@ public class GameManager : Singleton<GameManager> {
 	/// <param name="color">Color.</param>
 	public void ShowEatParticle(Transform pos, Color color)
 	{
-		GameObject obj = GameObject.Instantiate<GameObject>(EatPrefab);
+		GameObject obj = GameObject.Instantiate<GameObject>(eatPrefab);
 
 		obj.transform.position = pos.position;
 		ParticleSystem system = obj.GetComponent<ParticleSystem>();
@@ -675,7 +675,7 @@ public class GameManager : Singleton<GameManager> {
 	void Update ()
 	{
 		//시작전 or 포즈로 인한 대기
-		if (gameStarted == false || puaseList.Count > 0)
+		if (gameStarted == false || pauseList.Count > 0)
 		{
 			if (playerControl != null)
 			{

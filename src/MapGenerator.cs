@@ -20,7 +20,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
     private int difficulty;
     private PrefabPool linePool, meteorPool, itemPool, barrierPool;
-    private bool poolInitialied;
+    private bool poolInitialized;
 
     public void LineDataGetAction(LineData line)
     {
@@ -699,9 +699,9 @@ public class MapGenerator : Singleton<MapGenerator>
     public void GenerateLine(LineData line, int yPos)
     {
         // Pools are built once, on first draw, since they need the prefabs loaded in Start.
-        if (!poolInitialied)
+        if (!poolInitialized)
         {
-            poolInitialied = true;
+            poolInitialized = true;
 
             EventDelegate event1 = new EventDelegate(this, "ActiveObject");
             EventDelegate event2 = new EventDelegate(this, "HideObject");

@@ -28,7 +28,7 @@ public class MeteorBlock : MonoBehaviour {
     bool firstHit = false;
     int healthAtStart;
 
-    int starRecieved = 0;
+    int starReceived = 0;
     int starMax = 0;
     int starGain;
     float starGainDelay = 0.15f;
@@ -41,7 +41,7 @@ public class MeteorBlock : MonoBehaviour {
     bool crackSecondPlayed = false;
 
     /// <summary>
-    /// Resets a pooled block for reuse, crack flags, firstHit and starRecieved included.
+    /// Resets a pooled block for reuse, crack flags, firstHit and starReceived included.
     /// </summary>
     public void InitializeBlock(int health, BLOCK_COLOR type)
     {
@@ -114,7 +114,7 @@ public class MeteorBlock : MonoBehaviour {
 
         healthAtStart = health;
         starGain = 0;
-        starRecieved = 0;
+        starReceived = 0;
         firstHit = crackFirstPlayed = crackSecondPlayed = false;
 
         bool canTakeStar = whenChangeToStar.IsConsuming;
@@ -374,13 +374,13 @@ public class MeteorBlock : MonoBehaviour {
             // give 25 / 7 = 3 damage per star.
             int damagePerStar = healthAtStart / (star+1);
 
-            // starRecieved only moves forward, and only as far as the highest threshold already
+            // starReceived only moves forward, and only as far as the highest threshold already
             // passed; each threshold passed plays one star gain effect.
-            for (int i = starRecieved; i < star; ++i)
+            for (int i = starReceived; i < star; ++i)
             {
                 if ((i + 1) * damagePerStar < healthAtStart - health)
                 {
-                    starRecieved = i + 1;
+                    starReceived = i + 1;
                     ++starGain;
                 }
             }
@@ -401,10 +401,10 @@ public class MeteorBlock : MonoBehaviour {
 
     /// <summary>
     /// Explodes the block: it hides the visuals, turns off every child collider, and switches the
-    /// big star to a non-looping explosion. isInstanceDestruction limits a star block's reward to a
+    /// big star to a non-looping explosion. isInstantDestruction limits a star block's reward to a
     /// single star.
     /// </summary>
-    public void OnHealthZero(bool isInstanceDestruction = false)
+    public void OnHealthZero(bool isInstantDestruction = false)
     {
         // Also when a missile or the booster calls this directly, Update hides the block once the
         // explosion ends.
@@ -448,7 +448,7 @@ public class MeteorBlock : MonoBehaviour {
                 star *= 2;
             }
 
-            if (isInstanceDestruction == true)
+            if (isInstantDestruction == true)
             {
                 star = 1;
             }

@@ -53,7 +53,7 @@ public class MissileScript : MonoBehaviour {
             GameManager.Instance.GetScore(10);
             // Blocks hit by a missile are destroyed outright for 10 points, and a star block
             // yields only one star.
-            block.OnHealthZero(isInstanceDestruction : true);
+            block.OnHealthZero(isInstantDestruction : true);
         }
 
         this.GetComponent<Rigidbody2D>().velocity = new Vector2(0, speed);

@@ -37,15 +37,15 @@ public class PlayerControl : MonoBehaviour
     public float hitTimer = 0.1f;
     private GameObject missile;
     private float timeElapsed;
-    private int damageAplifier = 0;
-    private float critalRate = 0;
+    private int damageAmplifier = 0;
+    private float criticalRate = 0;
     private float boosterDuration = 0;
     private float boosterSpeed = 0;
     private bool boosterOn = false;
 
     private float boosterElapsed = 0;
-    private int hitMultifier = 1;
-    private int damageMultifier = 1;
+    private int hitMultiplier = 1;
+    private int damageMultiplier = 1;
     private GameObject tailPrefab;
     private GameObject drillingEffectPrefab;
     private GameObject starDrillingEffectPrefab;
@@ -193,7 +193,7 @@ public class PlayerControl : MonoBehaviour
         this.dragSensitivity = startInfo.dragSensitivity;
         health = characterInfo.start_life;
         damagePerHealth = characterInfo.damage;
-        critalRate = characterInfo.critical_rate;
+        criticalRate = characterInfo.critical_rate;
         // Characters map to a visual id range starting at 40141 for id 1.
         sprite.m_visual_id = (characterInfo.id + 40141) - 1;
         var atInfo = Singleton<DataManager>.Instance.AttackInfo;
@@ -842,7 +842,7 @@ public class PlayerControl : MonoBehaviour
         Vector3 v = this.transform.position;
         v.y += 100;
         missile.transform.localPosition = v;
-        missile.transform.localScale = new Vector3(d.MissileInfo.x_sacle, d.MissileInfo.y_scale, 1);
+        missile.transform.localScale = new Vector3(d.MissileInfo.x_scale, d.MissileInfo.y_scale, 1);
         float s = 0.0f;
         if (boosterOn)
         {
@@ -876,32 +876,32 @@ public class PlayerControl : MonoBehaviour
         {
             bool damageUnit = false;
             int damageTimes = 0;
-            // Continuous contact with the same block: damageMultifier rises once every
+            // Continuous contact with the same block: damageMultiplier rises once every
             // damageAmpTimer seconds, and a hit lands every hitTimer seconds. For example, with
             // hitTimer 0.1 and damageAmpTimer 3, hits come at 0.1, 0.2 and so on, and each deals 2
             // units after 3 s.
             if (collidingObject == coll.gameObject)
             {
-                if (timeElapsed >= damageAmpTimer * damageMultifier)
+                if (timeElapsed >= damageAmpTimer * damageMultiplier)
                 {
-                    damageMultifier += 1;
+                    damageMultiplier += 1;
                 }
 
-                if (timeElapsed >= hitTimer * hitMultifier)
+                if (timeElapsed >= hitTimer * hitMultiplier)
                 {
                     damageUnit = true;
-                    hitMultifier += 1;
-                    damageTimes = damageMultifier;
+                    hitMultiplier += 1;
+                    damageTimes = damageMultiplier;
                 }
             }
             else
             {
 
                 // A new block resets the timers, and the first contact always deals a single unit.
-                hitMultifier = 1;
-                damageMultifier = 1;
+                hitMultiplier = 1;
+                damageMultiplier = 1;
                 timeElapsed = 0;
-                damageAplifier = 0;
+                damageAmplifier = 0;
                 damageTimes = 1;
                 damageUnit = true;
             }
@@ -951,9 +951,9 @@ public class PlayerControl : MonoBehaviour
                             else damageTimes = health;
                         }
 
-                        // critalRate is a percentage from 0 to 100. A critical doubles both the
+                        // criticalRate is a percentage from 0 to 100. A critical doubles both the
                         // damage and the score but not the life spent.
-                        bool critical = UnityEngine.Random.Range(0, 100) < critalRate;
+                        bool critical = UnityEngine.Random.Range(0, 100) < criticalRate;
                         meteor.DamageMeteor(damageTimes * damagePerHealth * (critical ? 2 : 1));
                         // A destroyed block clears the contact. The next contact then counts as a
                         // new block and resets the multipliers.
@@ -1130,7 +1130,7 @@ public class PlayerControl : MonoBehaviour
     public Coroutine rt = null;
     private bool stopVibratePattern = false;
 
-    private IEnumerator VibaratePattern()
+    private IEnumerator VibratePattern()
     {
         // Each cycle is a 400 ms vibration, a wait (0.5 s on Android, 1.1 s elsewhere), then a
         // cancel. Pause holds the loop without vibrating.
@@ -1145,7 +1145,7 @@ public class PlayerControl : MonoBehaviour
                 yield return new WaitForSeconds(0.5f);
             else
                 yield return new WaitForSeconds(1.1f);
-            Singleton<GameManager>.Instance.CancleVibration();
+            Singleton<GameManager>.Instance.CancelVibration();
         }
     }
 
@@ -1182,7 +1182,7 @@ public class PlayerControl : MonoBehaviour
                 // shake can start a new one.
                 if (rt == null)
                 {
-                    rt = StartCoroutine(VibaratePattern());
+                    rt = StartCoroutine(VibratePattern());
                 }
             }
             else

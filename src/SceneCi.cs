@@ -23,7 +23,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 	public GameObject m_PopupPolicy;
 	public GameObject m_PopupParent;
 
-	public UI_STATE m_UI_SATATE = UI_STATE.CREATED;
+	public UI_STATE m_UI_STATE = UI_STATE.CREATED;
 
 	public UILabel m_VerText; //버젼정보
 
@@ -35,7 +35,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
 	private void Start()
 	{
-		m_UI_SATATE = UI_STATE.CREATED;
+		m_UI_STATE = UI_STATE.CREATED;
 		STD.I.m_isView_MainPolicy = VIEW_STATE.NONE;
 
 		if (G.BuildSettings.PublisherType == PublisherType.Beltenex || G.BuildSettings.PublisherType == PublisherType.Beltenexmolpay)
@@ -143,7 +143,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
 	private void Update()
 	{
-		switch (m_UI_SATATE)
+		switch (m_UI_STATE)
 		{
 			case UI_STATE.CREATED:	
 
@@ -204,7 +204,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 
 				STM.I.RequestLocalNotificationPermissions();
 
-				m_UI_SATATE = UI_STATE.OPEN_ANI;
+				m_UI_STATE = UI_STATE.OPEN_ANI;
 
 
 				// 서버연결부분
@@ -223,7 +223,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 					if(Debug.isDebugBuild)
 						STM.I.ShowToast("[오프라인 감지] 버전체크 건너뜀", string.Empty);
 
-					m_UI_SATATE = UI_STATE.CHECK_POLICY;
+					m_UI_STATE = UI_STATE.CHECK_POLICY;
 					break;
 				}
 
@@ -235,12 +235,12 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 							STM.I.ShowToast("[오프라인 감지] 버전체크 건너뜀", string.Empty);
 
 						//인터넷 미접속의 경우 버젼체크 스킵
-						m_UI_SATATE = UI_STATE.CHECK_POLICY;
+						m_UI_STATE = UI_STATE.CHECK_POLICY;
 						break;
 					case SOCKET_STATE.MSGREADY:
 
 						//인터넷 접속하면 버전체크
-						m_UI_SATATE = UI_STATE.CALL_VER;
+						m_UI_STATE = UI_STATE.CALL_VER;
 						StartCoroutine(Check_SK_json());
 						StartCoroutine(CheckVer());
 
@@ -254,7 +254,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 				// step, so startup does not stall here.
 				if (Net_ST.I.IsConnect() == false)
 				{
-					m_UI_SATATE = UI_STATE.CHECK_POLICY;
+					m_UI_STATE = UI_STATE.CHECK_POLICY;
 				}
 		
 				break;
@@ -270,10 +270,10 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 	System.Collections.IEnumerator Check_SK_json()
 	{
 		Net_ST.QueueObj _result      = new Net_ST.QueueObj(this);
-		ScriptNet _sander       = new ScriptNet();
-		Net_ST.I.Call_PublicValue(_sander,"skeleton_json");
+		ScriptNet _sender       = new ScriptNet();
+		Net_ST.I.Call_PublicValue(_sender,"skeleton_json");
 		Debug.Log("[IOS 버젼 콜]");
-		yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
+		yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
 
 
 		MSG_paser _msg = _result.m_msg_receive;
@@ -296,23 +296,23 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 		int _now_Ver = 0;
 
 		Net_ST.QueueObj _result = new Net_ST.QueueObj(this);
-		ScriptNet _sander = new ScriptNet();
+		ScriptNet _sender = new ScriptNet();
 		switch (Application.platform)
 		{
 			case RuntimePlatform.IPhonePlayer:
-				Net_ST.I.Call_PublicValue(_sander, "ver_ios");
+				Net_ST.I.Call_PublicValue(_sender, "ver_ios");
 				Debug.Log("[IOS 버젼 콜]");
 				_now_Ver = G.BuildSettings.ApkVersion_APPLE;
 				break;
 			case RuntimePlatform.Android:
 				default:
-					Net_ST.I.Call_PublicValue(_sander, "ver_and");
+					Net_ST.I.Call_PublicValue(_sender, "ver_and");
 					Debug.Log("[안드로이드 버젼 콜]");
 					_now_Ver = G.BuildSettings.ApkVersion_GOOGLE;
 					break;
 		}
 		
-		yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sander, _result));
+		yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
 
 		MSG_paser _msg = _result.m_msg_receive;
 
@@ -355,7 +355,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 			{
 				//계정을 만든적이 있는, 이미 플레이 했던 게임.
 				Net_ST.I.SAVETEXT("IS_FIRST_PLAY", "false");
-				m_UI_SATATE = UI_STATE.CHECK_POLICY;
+				m_UI_STATE = UI_STATE.CHECK_POLICY;
 				yield break;
 			}
 			else
@@ -373,7 +373,7 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 				//이제 로그인
 
 				yield return StartCoroutine(Net_ST.I.QUICK_LOGIN(null));
-				m_UI_SATATE = UI_STATE.CHECK_POLICY;
+				m_UI_STATE = UI_STATE.CHECK_POLICY;
 			}
 		}
 	}

@@ -12,21 +12,21 @@ public class ScriptPopupBase : MonoBehaviour
 		CLOSED,
 	}
 
-	public UI_STATE m_UI_SATATE;
+	public UI_STATE m_UI_STATE;
 	public GameObject m_sprite_shadow; // 팝업창 그림자 오브젝트
 
 	protected void Start()
 	{
-		m_UI_SATATE = UI_STATE.CREATED;
+		m_UI_STATE = UI_STATE.CREATED;
 	}
 
 	protected void Update()
 	{
-		if (m_UI_SATATE == UI_STATE.CREATED && m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false)
-			m_UI_SATATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비
+		if (m_UI_STATE == UI_STATE.CREATED && m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false)
+			m_UI_STATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비
 
 		//취소 버튼 백
-		if (m_UI_SATATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
+		if (m_UI_STATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
 			OnBack();
 	}
 
@@ -37,9 +37,9 @@ public class ScriptPopupBase : MonoBehaviour
 
 	public void Close()
 	{
-		if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+		if (m_UI_STATE != UI_STATE.READY_TOUCH)
 			return;
-		m_UI_SATATE = UI_STATE.CLOSE_ANI;
+		m_UI_STATE = UI_STATE.CLOSE_ANI;
 		GetComponent<UIPlayTween>().Play(true);
 	}
 
@@ -47,7 +47,7 @@ public class ScriptPopupBase : MonoBehaviour
 	{
 		if (m_sprite_shadow.GetComponent<UISprite>().alpha < 0.1f)
 		{
-			m_UI_SATATE = UI_STATE.CLOSED;
+			m_UI_STATE = UI_STATE.CLOSED;
 			Destroy(gameObject);
 		}
 	}

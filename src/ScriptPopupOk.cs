@@ -23,7 +23,7 @@ public class ScriptPopupOk : ScriptPopupBase
 
 	public void Button_OK()
 	{
-		if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+		if (m_UI_STATE != UI_STATE.READY_TOUCH)
 			return;
 		Close();
 		if (eventBtn != null)

@@ -35,7 +35,7 @@ public class ScriptPopupPolicy : ScriptPopupBase
 
 	void Answer(string _ret)
 	{
-		if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+		if (m_UI_STATE != UI_STATE.READY_TOUCH)
 			return;
 		Close();
 		m_return = _ret;

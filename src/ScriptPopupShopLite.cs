@@ -16,7 +16,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 		CLOSED,
 	}
 	
-    public UI_STATE m_UI_SATATE; // 
+    public UI_STATE m_UI_STATE; // 
 
     public GameObject m_sprite_shadow; // 팝업창 그림자 오브젝트
 
@@ -51,7 +51,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
     void Start()
     {
 		G.EventSystem.RegisterListener<OnSpendTapjoyCurrency>( OnSpendTapjoyCurrency );
-        m_UI_SATATE = UI_STATE.CREATED; 
+        m_UI_STATE = UI_STATE.CREATED; 
         DIC_JSON_PAKAGE_DB = new Dictionary<string, LitJson.JsonData>();
         Net_ST.I.Call_PakageDB(this);
 
@@ -82,12 +82,12 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 			m_shop_0_item_panel.GetComponent<UIScrollView>().ResetPosition();
 		}
 
-        switch (m_UI_SATATE)
+        switch (m_UI_STATE)
         {
             case UI_STATE.CREATED:
                 if (m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false)
                 {
-                    m_UI_SATATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
+                    m_UI_STATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
                 }
                 break;
             case UI_STATE.READY_TOUCH:
@@ -100,7 +100,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         ////////////////////////////////////////////////////////////////////////////////////////
         ///////////////////////////////////////////////////////////////////////////////////////
         //취소 버튼 백
-        if (m_UI_SATATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
+        if (m_UI_STATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
         {
             Close();
         }
@@ -114,10 +114,10 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
             case MSG_TYPE.PAKAGE_DB:
                 if (_msg.NextToken() == "ok") DIC_JSON_PAKAGE_DB = new Dictionary<string, LitJson.JsonData>(Net_ST.I.DIC_JSON_PRICE_DB);
                 SetLayout_pakage();
-                m_UI_SATATE = UI_STATE.READY_TOUCH;
+                m_UI_STATE = UI_STATE.READY_TOUCH;
                 break;
             case MSG_TYPE.PAKAGE_BUY:
-                m_UI_SATATE = UI_STATE.READY_TOUCH;      
+                m_UI_STATE = UI_STATE.READY_TOUCH;      
                 break;
 
             case MSG_TYPE.INVEN_DB:
@@ -127,7 +127,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
                     STM.I.PopupOk(this, this.transform, "인벤 정보 오류", "인벤토리 정보 수신을 \r\n 실패했습니다.", "CallBack", "ok_인벤실패");
                 }
 
-                m_UI_SATATE = UI_STATE.READY_TOUCH;
+                m_UI_STATE = UI_STATE.READY_TOUCH;
                 break;
             case MSG_TYPE.INVEN_NOW:
                 if (_msg.NextToken() == "ok")
@@ -141,7 +141,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
                     STM.I.PopupOk(this, this.transform, "인벤 정보 오류", "인벤토리 정보 수신을 \r\n 실패했습니다.", "CallBack", "ok_인벤실패");
                 }
 
-                m_UI_SATATE = UI_STATE.READY_TOUCH;
+                m_UI_STATE = UI_STATE.READY_TOUCH;
                 break;
 
 
@@ -159,7 +159,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
                         STM.I.PopupOk(this, this.transform, "아이템 구입 실패", _result + "로 아이템 구입을 \r\n 실패했습니다.", "CallBack", "ok_구입실패");
                         break;
                 }
-                m_UI_SATATE = UI_STATE.READY_TOUCH;
+                m_UI_STATE = UI_STATE.READY_TOUCH;
 
                 break;
             default:
@@ -301,7 +301,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
     public void ShopDetail(GameObject _obj)
     {
 
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
@@ -401,7 +401,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 
     public void ShopDetail_Pakage(GameObject _obj)
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
@@ -534,12 +534,12 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 
     public void Close()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
 
-        m_UI_SATATE = UI_STATE.CLOSE_ANI;
+        m_UI_STATE = UI_STATE.CLOSE_ANI;
         // 에니매이션으로 사라지는 연출 실행
         this.GetComponent<UIPlayTween>().Play(true);
 
@@ -556,7 +556,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         if (m_sprite_shadow.GetComponent<UISprite>().alpha < 0.1f)
         {
 			G.EventSystem.UnregisterListenerAll( this );
-            m_UI_SATATE = UI_STATE.CLOSED;
+            m_UI_STATE = UI_STATE.CLOSED;
             Destroy(this.gameObject);
         }
     }  

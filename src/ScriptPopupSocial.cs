@@ -11,23 +11,23 @@ public class ScriptPopupSocial : MonoBehaviour, MonoBehaviour_Event
 		CLOSE_ANI,
 		CLOSED,
 	}
-    public UI_STATE m_UI_SATATE; //
+    public UI_STATE m_UI_STATE; //
 
     public GameObject m_sprite_shadow; // 팝업창 그림자 오브젝트
 	
 	// Use this for initialization
 	void Start () {
-        m_UI_SATATE = UI_STATE.CREATED; //
+        m_UI_STATE = UI_STATE.CREATED; //
 	}
 	
 	// Update is called once per frame
 	void Update () {
-        switch (m_UI_SATATE)
+        switch (m_UI_STATE)
         {
             case UI_STATE.CREATED:
                 if (m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false)
                 {
-                    m_UI_SATATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
+                    m_UI_STATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
                 }
                 break;
             case UI_STATE.READY_TOUCH:
@@ -37,7 +37,7 @@ public class ScriptPopupSocial : MonoBehaviour, MonoBehaviour_Event
         ////////////////////////////////////////////////////////////////////////////////////////
         ///////////////////////////////////////////////////////////////////////////////////////
         //취소 버튼 백
-        if (m_UI_SATATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
+        if (m_UI_STATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
         {
             Close();
         }
@@ -138,12 +138,12 @@ public class ScriptPopupSocial : MonoBehaviour, MonoBehaviour_Event
 
     public void Close()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
 			
-        m_UI_SATATE = UI_STATE.CLOSE_ANI;
+        m_UI_STATE = UI_STATE.CLOSE_ANI;
         // 에니매이션으로 사라지는 연출 실행
         this.GetComponent<UIPlayTween>().Play(true);
 
@@ -154,7 +154,7 @@ public class ScriptPopupSocial : MonoBehaviour, MonoBehaviour_Event
     {
         if (m_sprite_shadow.GetComponent<UISprite>().alpha < 0.1f)
         {
-            m_UI_SATATE = UI_STATE.CLOSED;
+            m_UI_STATE = UI_STATE.CLOSED;
             Destroy(this.gameObject);
         }
     }  

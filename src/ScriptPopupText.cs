@@ -12,7 +12,7 @@ public class ScriptPopupText : MonoBehaviour
 		CLOSED,
 	}
 	
-    public UI_STATE m_UI_SATATE; // 
+    public UI_STATE m_UI_STATE; // 
 
     public UISprite m_bodyFramel;
     public GameObject m_titleLabel;
@@ -46,17 +46,17 @@ public class ScriptPopupText : MonoBehaviour
 
 	void Start ()
     {
-        m_UI_SATATE = UI_STATE.CREATED; //
+        m_UI_STATE = UI_STATE.CREATED; //
 	}
 	
 	void Update ()
     {
-        switch (m_UI_SATATE)
+        switch (m_UI_STATE)
         {
             case UI_STATE.CREATED:
                 if (m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false)
                 {
-                    m_UI_SATATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
+                    m_UI_STATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
                 }
                 break;
             case UI_STATE.READY_TOUCH:
@@ -65,7 +65,7 @@ public class ScriptPopupText : MonoBehaviour
         ////////////////////////////////////////////////////////////////////////////////////////
         ///////////////////////////////////////////////////////////////////////////////////////
         //취소 버튼 백
-        if (m_UI_SATATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
+        if (m_UI_STATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
         {
             Close();
         }
@@ -73,7 +73,7 @@ public class ScriptPopupText : MonoBehaviour
 
     public void Button_OK()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
@@ -91,11 +91,11 @@ public class ScriptPopupText : MonoBehaviour
 
     public void Close()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
-        m_UI_SATATE = UI_STATE.CLOSE_ANI;
+        m_UI_STATE = UI_STATE.CLOSE_ANI;
 
         this.GetComponent<UIPlayTween>().Play(true);
 
@@ -107,7 +107,7 @@ public class ScriptPopupText : MonoBehaviour
       
         if (m_sprite_shadow.GetComponent<UISprite>().alpha< 0.1f)
         {
-            m_UI_SATATE = UI_STATE.CLOSED;
+            m_UI_STATE = UI_STATE.CLOSED;
             Destroy(this.gameObject);
         }
     }  

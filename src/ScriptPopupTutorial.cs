@@ -10,7 +10,7 @@ public class ScriptPopupTutorial : MonoBehaviour, MonoBehaviour_Event
 		CLOSED,
 	}
 	
-    public UI_STATE m_UI_SATATE; // 
+    public UI_STATE m_UI_STATE; // 
 
     public GameObject m_sprite_shadow; // 팝업창 그림자 오브젝트
 	
@@ -44,7 +44,7 @@ public class ScriptPopupTutorial : MonoBehaviour, MonoBehaviour_Event
 
 	void Start ()
     {
-        m_UI_SATATE = UI_STATE.CREATED; //
+        m_UI_STATE = UI_STATE.CREATED; //
 
         m_pageMax = m_info_ani.Get_AniNAMEs().Count;
         m_pageNow = System.Math.Min(m_pageMax - 1, m_pageNow);
@@ -58,12 +58,12 @@ public class ScriptPopupTutorial : MonoBehaviour, MonoBehaviour_Event
 	// Update is called once per frame
 	void Update ()
     {
-        switch (m_UI_SATATE)
+        switch (m_UI_STATE)
         {
             case UI_STATE.CREATED:
                 if (m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled == false)
                 {
-                    m_UI_SATATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
+                    m_UI_STATE = UI_STATE.READY_TOUCH; // 팝업 입력 준비 
                 }
                 break;
             case UI_STATE.READY_TOUCH:
@@ -73,7 +73,7 @@ public class ScriptPopupTutorial : MonoBehaviour, MonoBehaviour_Event
         ////////////////////////////////////////////////////////////////////////////////////////
         ///////////////////////////////////////////////////////////////////////////////////////
         //취소 버튼 백
-        if (m_UI_SATATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
+        if (m_UI_STATE == UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
         {
             Close();
         }
@@ -122,12 +122,12 @@ public class ScriptPopupTutorial : MonoBehaviour, MonoBehaviour_Event
 
     public void Close()
     {
-        if (m_UI_SATATE != UI_STATE.READY_TOUCH)
+        if (m_UI_STATE != UI_STATE.READY_TOUCH)
         {
             return;
         }
 
-        m_UI_SATATE = UI_STATE.CLOSE_ANI;
+        m_UI_STATE = UI_STATE.CLOSE_ANI;
 
         this.GetComponent<UIPlayTween>().Play(true);
 
@@ -147,7 +147,7 @@ public class ScriptPopupTutorial : MonoBehaviour, MonoBehaviour_Event
       
         if (m_sprite_shadow.GetComponent<UISprite>().alpha< 0.1f)
         {
-            m_UI_SATATE = UI_STATE.CLOSED;
+            m_UI_STATE = UI_STATE.CLOSED;
             Destroy(this.gameObject);
         }
     }  

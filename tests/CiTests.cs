@@ -19,7 +19,7 @@ public class CiTests
 
 	static T Ready<T>() where T : ScriptPopupBase
 	{
-		Kit.Until(() => Object.FindObjectOfType<T>() != null && Object.FindObjectOfType<T>().m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+		Kit.Until(() => Object.FindObjectOfType<T>() != null && Object.FindObjectOfType<T>().m_UI_STATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
 		return Object.FindObjectOfType<T>();
 	}
 

@@ -56,7 +56,7 @@ static class Kit
 
 	public static void Ready(ScriptPopupBase p)
 	{
-		Until(() => p.m_UI_SATATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
+		Until(() => p.m_UI_STATE == ScriptPopupBase.UI_STATE.READY_TOUCH);
 	}
 
 	static IEnumerator Flag(IEnumerator e, bool[] done)

@@ -61,7 +61,7 @@ public class PopupTests
 		Host.Frames(2);
 		Input.PressKey(KeyCode.Escape);
 		Host.Frames(1);
-		Assert.Equal(ScriptPopupBase.UI_STATE.CREATED, ok.m_UI_SATATE);
+		Assert.Equal(ScriptPopupBase.UI_STATE.CREATED, ok.m_UI_STATE);
 		Kit.Ready(yn);
 		Input.PressKey(KeyCode.Escape);
 		Host.Frames(1);
@@ -91,7 +91,7 @@ public class PopupTests
 		Assert.Equal("hint", p.m_textInput.GetComponent<UIInput>().defaultText);
 		Assert.Equal(1, p.m_textlabel.maxLineCount);
 		p.m_textInput.GetComponent<UIInput>().value = "typed";
-		Kit.Until(() => p.m_UI_SATATE == ScriptPopupText.UI_STATE.READY_TOUCH);
+		Kit.Until(() => p.m_UI_STATE == ScriptPopupText.UI_STATE.READY_TOUCH);
 		p.Button_OK();
 		Assert.Equal("ret|typed", sink.got);
 		Kit.Until(() => p == null);
@@ -117,7 +117,7 @@ public class PopupTests
 	{
 		Boot();
 		ScriptPopupTutorial t = Tutorial(0);
-		Kit.Until(() => t.m_UI_SATATE == ScriptPopupTutorial.UI_STATE.READY_TOUCH);
+		Kit.Until(() => t.m_UI_STATE == ScriptPopupTutorial.UI_STATE.READY_TOUCH);
 		string page = t.m_page_info.text + t.m_buttonL.activeSelf + t.m_buttonR.activeSelf;
 		Assert.Equal("1/3FalseTrue", page);
 		t.Button_BACK();

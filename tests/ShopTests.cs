@@ -150,7 +150,7 @@ public class ShopTests : IDisposable
 		Assert.Equal("icon_gem", row.FindChild("Sprite_금액백판").FindChild("Sprite_아이콘").GetComponent<UISprite>().spriteName);
 		Assert.Same(img, row.GetComponent<UITexture>().mainTexture);
 
-		Kit.Until(() => shop.m_UI_SATATE == ScriptPopupShopLite.UI_STATE.READY_TOUCH);
+		Kit.Until(() => shop.m_UI_STATE == ScriptPopupShopLite.UI_STATE.READY_TOUCH);
 		shop.ShopDetail_Pakage(row.gameObject);
 		ScriptPopupShopDetail detail = shop.GetComponentsInChildren<ScriptPopupShopDetail>().Single();
 		Assert.Equal("Gems 30", detail.m_nameLabel.text + " " + detail.m_priceLabel.text);
