@@ -772,35 +772,35 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 						// of a plain quad stand for 4 vertices, so after two quads (12 indices)
 						// the next quad starts at vertex 8. A twisted layer adds 12 indices for 8
 						// vertices, which the same formula also maps to 8 per 12.
-						int _during_4 = _triangles.Count / 6 * 4;
+						int _baseVertex = _triangles.Count / 6 * 4;
 
-						_triangles.Add (_during_4);
-						_triangles.Add (_during_4 + 1);
-						_triangles.Add (_during_4 + 2);
+						_triangles.Add (_baseVertex);
+						_triangles.Add (_baseVertex + 1);
+						_triangles.Add (_baseVertex + 2);
 
-						_triangles.Add (_during_4 + 2);
-						_triangles.Add (_during_4 + 1);
-						_triangles.Add (_during_4 + 3);
+						_triangles.Add (_baseVertex + 2);
+						_triangles.Add (_baseVertex + 1);
+						_triangles.Add (_baseVertex + 3);
 
-						_triangles.Add (_during_4 + 4);
-						_triangles.Add (_during_4 + 5);
-						_triangles.Add (_during_4 + 6);
+						_triangles.Add (_baseVertex + 4);
+						_triangles.Add (_baseVertex + 5);
+						_triangles.Add (_baseVertex + 6);
 
-						_triangles.Add (_during_4 + 6);
-						_triangles.Add (_during_4 + 5);
-						_triangles.Add (_during_4 + 7);
+						_triangles.Add (_baseVertex + 6);
+						_triangles.Add (_baseVertex + 5);
+						_triangles.Add (_baseVertex + 7);
 					}
 					else
 					{
-						int _during_4 = _triangles.Count / 6 * 4;
+						int _baseVertex = _triangles.Count / 6 * 4;
 
-						_triangles.Add(_during_4);
-						_triangles.Add(_during_4 + 1);
-						_triangles.Add(_during_4 + 2);
+						_triangles.Add(_baseVertex);
+						_triangles.Add(_baseVertex + 1);
+						_triangles.Add(_baseVertex + 2);
 
-						_triangles.Add(_during_4 + 2);
-						_triangles.Add(_during_4 + 1);
-						_triangles.Add(_during_4 + 3);
+						_triangles.Add(_baseVertex + 2);
+						_triangles.Add(_baseVertex + 1);
+						_triangles.Add(_baseVertex + 3);
 					}
 				}
 
@@ -902,27 +902,27 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 		// thousands, and a step in frames in the last three digits. Example: 1004002 is mode 1
 		// with 4 frames, each held for 2 frames.
 		int proc = rateTick.TagFRAME / 1000000;
-		int _2 = (rateTick.TagFRAME / 1000) % 1000;
-		int _3 = (rateTick.TagFRAME % 1000);
+		int _frameCount = (rateTick.TagFRAME / 1000) % 1000;
+		int _frameStep = (rateTick.TagFRAME % 1000);
 
 		int _target = 0;
 
-		if (proc > 0 && _2 > 0 && _3 > 0) {
+		if (proc > 0 && _frameCount > 0 && _frameStep > 0) {
 			switch (proc) {
 			case 1:	//PROC_LOOP:
 				// Mode 1 cycles forward: with 4 frames held 2 each, overFrame 9 gives (9/2)%4 = 0.
-				_target = (_overFrame / _3) % _2;
+				_target = (_overFrame / _frameStep) % _frameCount;
 				break;
 			case 2:	//PROC_BACK:
 				// Mode 2 counts down from the last frame: with 4 frames, overFrame 0 gives 3.
-				_target = _2 - 1 - (_overFrame / _3) % _2;
+				_target = _frameCount - 1 - (_overFrame / _frameStep) % _frameCount;
 				break;
 			case 3:	//PROC_BACKLOOP:
 				// Mode 3 ping-pongs over a period of 2n-2 steps, mirroring the upper half back
 				// down. With n = 4 the period is 6, so step 4 maps to 8-4-2 = 2; n = 1 holds frame 0.
-				_target = (_overFrame / _3) % Mathf.Max(_2 * 2 - 2, 1);
-				if (_target >= _2) {
-					_target = (_2 * 2) - _target - 2;
+				_target = (_overFrame / _frameStep) % Mathf.Max(_frameCount * 2 - 2, 1);
+				if (_target >= _frameCount) {
+					_target = (_frameCount * 2) - _target - 2;
 				}
 				break;
 			}

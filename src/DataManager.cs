@@ -390,8 +390,8 @@ public class DataManager : Singleton<DataManager>
     public void LoadFromGoogleDocs()
     {
         string id = "SPREADSHEET_ID";
-        string uri = "https://docs.google.com/spreadsheets/d/SPREADSHEET_ID/export?format=csv&id=SPREADSHEET_ID&gid=0";
-        string space = "https://docs.google.com/spreadsheets/d/SPREADSHEET_ID/export?format=csv&id=SPREADSHEET_ID&gid=1847845849";
+        string waveUri = "https://docs.google.com/spreadsheets/d/SPREADSHEET_ID/export?format=csv&id=SPREADSHEET_ID&gid=0";
+        string spaceUri = "https://docs.google.com/spreadsheets/d/SPREADSHEET_ID/export?format=csv&id=SPREADSHEET_ID&gid=1847845849";
         ShowLoading();
 
         if (character == null)
@@ -404,13 +404,13 @@ public class DataManager : Singleton<DataManager>
         {
             wave = gameObject.AddComponent<DocsDownloader>();
         }
-        wave.LoadDocs(uri);
+        wave.LoadDocs(waveUri);
 
         if (this.space == null)
         {
             this.space = gameObject.AddComponent<DocsDownloader>();
         }
-        this.space.LoadDocs(space);
+        this.space.LoadDocs(spaceUri);
 
         if (etc == null)
         {
@@ -551,9 +551,9 @@ public class DataManager : Singleton<DataManager>
         }
 
         string[] split = new string[] { "\r\n" };
-        string[] internals = csv.Split(split, System.StringSplitOptions.None);
+        string[] rows = csv.Split(split, System.StringSplitOptions.None);
         // missile
-        string[] missile = internals[1].Split(',');
+        string[] missile = rows[1].Split(',');
         // TryParse writes 0 into the field on failure, so a blank cell becomes 0 instead of
         // keeping the old value.
         float.TryParse(missile[1], out missileInfo.speed);
@@ -565,7 +565,7 @@ public class DataManager : Singleton<DataManager>
         int.TryParse(missile[7], out missileInfo.regen_rate);
 
         // booster
-        string[] booster = internals[3].Split(',');
+        string[] booster = rows[3].Split(',');
         float.TryParse(booster[1], out boosterInfo.speed);
         float.TryParse(booster[2], out boosterInfo.duration);
         int.TryParse(booster[3], out boosterInfo.gen_line_min);
@@ -573,17 +573,17 @@ public class DataManager : Singleton<DataManager>
         int.TryParse(booster[5], out boosterInfo.regen_rate);
 
         // attack
-        string[] attack = internals[5].Split(',');
+        string[] attack = rows[5].Split(',');
         float.TryParse(attack[1], out attackInfo.hit_timer);
         float.TryParse(attack[2], out attackInfo.damage_amp_timer);
 
         // remaining
-        string[] remain = internals[7].Split(',');
+        string[] remain = rows[7].Split(',');
         int.TryParse(remain[1], out etc_Info.spaceStarWall);
         int.TryParse(remain[2], out etc_Info.waveStarWall);
 
         // starchange
-        string[] starchange = internals[9].Split(',');
+        string[] starchange = rows[9].Split(',');
         int.TryParse(starchange[1], out etc_Info.starChangerLineMin);
         int.TryParse(starchange[2], out etc_Info.starChangerLineMax);
         int.TryParse(starchange[3], out etc_Info.starChangerDropRate);
@@ -609,42 +609,42 @@ public class DataManager : Singleton<DataManager>
         }
 
         string[] split = new string[] { "\r\n" };
-        string[] internals = csv.Split(split, System.StringSplitOptions.None);
+        string[] rows = csv.Split(split, System.StringSplitOptions.None);
 
-        string[] counts = internals[1].Split(',');
+        string[] counts = rows[1].Split(',');
         int.TryParse(counts[2], out difficulty_info.easy);
         int.TryParse(counts[5], out difficulty_info.normal);
         int.TryParse(counts[8], out difficulty_info.hard);
-        // A trailing empty line still splits into a row; with too few columns internal2[1] throws.
-        for (int i = 4; i < internals.Length; ++i)
+        // A trailing empty line still splits into a row; with too few columns cells[1] throws.
+        for (int i = 4; i < rows.Length; ++i)
         {
-            string[] internal2 = internals[i].Split(',');
+            string[] cells = rows[i].Split(',');
             WaveInfo wave = new WaveInfo();
 
-            int.TryParse(internal2[0], out wave.id);
-            int.TryParse(internal2[1], out wave.pattern_no);
+            int.TryParse(cells[0], out wave.id);
+            int.TryParse(cells[1], out wave.pattern_no);
 
             // Each lane takes a wall/offset pair: columns 2-3 LEFT up to 10-11 RIGHT.
-            int.TryParse(internal2[2], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT]);
-            int.TryParse(internal2[3], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT]);
+            int.TryParse(cells[2], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT]);
+            int.TryParse(cells[3], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT]);
 
-            int.TryParse(internal2[4], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
-            int.TryParse(internal2[5], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
+            int.TryParse(cells[4], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
+            int.TryParse(cells[5], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
 
-            int.TryParse(internal2[6], out wave.walls[(int)WaveInfo.LANE_TYPE.MID]);
-            int.TryParse(internal2[7], out wave.offsets[(int)WaveInfo.LANE_TYPE.MID]);
+            int.TryParse(cells[6], out wave.walls[(int)WaveInfo.LANE_TYPE.MID]);
+            int.TryParse(cells[7], out wave.offsets[(int)WaveInfo.LANE_TYPE.MID]);
 
-            int.TryParse(internal2[8], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
-            int.TryParse(internal2[9], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
+            int.TryParse(cells[8], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
+            int.TryParse(cells[9], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
 
-            int.TryParse(internal2[10], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT]);
-            int.TryParse(internal2[11], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT]);
+            int.TryParse(cells[10], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT]);
+            int.TryParse(cells[11], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT]);
 
-            int.TryParse(internal2[12], out wave.barrier_min);
-            int.TryParse(internal2[13], out wave.barrier_max);
+            int.TryParse(cells[12], out wave.barrier_min);
+            int.TryParse(cells[13], out wave.barrier_max);
 
-            int.TryParse(internal2[14], out wave.rocks_min);
-            int.TryParse(internal2[15], out wave.rocks_max);
+            int.TryParse(cells[14], out wave.rocks_min);
+            int.TryParse(cells[15], out wave.rocks_max);
 
             balancedWaveList.Add(wave);
             Debug.Log("B-wave : " + wave);
@@ -666,36 +666,36 @@ public class DataManager : Singleton<DataManager>
         }
 
         string[] split = new string[] { "\r\n" };
-        string[] internals = csv.Split(split, System.StringSplitOptions.None);
+        string[] rows = csv.Split(split, System.StringSplitOptions.None);
 
-        for (int i = 2; i < internals.Length; ++i)
+        for (int i = 2; i < rows.Length; ++i)
         {
-            string[] internal2 = internals[i].Split(',');
+            string[] cells = rows[i].Split(',');
             WaveInfo wave = new WaveInfo();
 
-            int.TryParse(internal2[0], out wave.id);
-            int.TryParse(internal2[1], out wave.pattern_no);
+            int.TryParse(cells[0], out wave.id);
+            int.TryParse(cells[1], out wave.pattern_no);
 
-            int.TryParse(internal2[2], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT]);
-            int.TryParse(internal2[3], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT]);
+            int.TryParse(cells[2], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT]);
+            int.TryParse(cells[3], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT]);
 
-            int.TryParse(internal2[4], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
-            int.TryParse(internal2[5], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
+            int.TryParse(cells[4], out wave.walls[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
+            int.TryParse(cells[5], out wave.offsets[(int)WaveInfo.LANE_TYPE.LEFT_MID]);
 
-            int.TryParse(internal2[6], out wave.walls[(int)WaveInfo.LANE_TYPE.MID]);
-            int.TryParse(internal2[7], out wave.offsets[(int)WaveInfo.LANE_TYPE.MID]);
+            int.TryParse(cells[6], out wave.walls[(int)WaveInfo.LANE_TYPE.MID]);
+            int.TryParse(cells[7], out wave.offsets[(int)WaveInfo.LANE_TYPE.MID]);
 
-            int.TryParse(internal2[8], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
-            int.TryParse(internal2[9], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
+            int.TryParse(cells[8], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
+            int.TryParse(cells[9], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT_MID]);
 
-            int.TryParse(internal2[10], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT]);
-            int.TryParse(internal2[11], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT]);
+            int.TryParse(cells[10], out wave.walls[(int)WaveInfo.LANE_TYPE.RIGHT]);
+            int.TryParse(cells[11], out wave.offsets[(int)WaveInfo.LANE_TYPE.RIGHT]);
 
-            int.TryParse(internal2[12], out wave.barrier_min);
-            int.TryParse(internal2[13], out wave.barrier_max);
+            int.TryParse(cells[12], out wave.barrier_min);
+            int.TryParse(cells[13], out wave.barrier_max);
 
-            int.TryParse(internal2[14], out wave.rocks_min);
-            int.TryParse(internal2[15], out wave.rocks_max);
+            int.TryParse(cells[14], out wave.rocks_min);
+            int.TryParse(cells[15], out wave.rocks_max);
 
             waveList.Add(wave);
             Debug.Log(wave);
@@ -713,31 +713,31 @@ public class DataManager : Singleton<DataManager>
         }
 
         string[] split = new string[] { "\r\n" };
-        string[] internals = csv.Split(split, System.StringSplitOptions.None);
+        string[] rows = csv.Split(split, System.StringSplitOptions.None);
 
         // Rows with id 0 or an unparsable id, including blank lines, are skipped, so list
         // positions do not equal ids.
-        for (int i = 2; i < internals.Length; ++i)
+        for (int i = 2; i < rows.Length; ++i)
         {
-            string[] internal2 = internals[i].Split(',');
-            DrillCharacterInfo wave = new DrillCharacterInfo();
+            string[] cells = rows[i].Split(',');
+            DrillCharacterInfo character = new DrillCharacterInfo();
 
-            int.TryParse(internal2[0], out wave.id);
-            if (wave.id <= 0)
+            int.TryParse(cells[0], out character.id);
+            if (character.id <= 0)
                 continue;
             // Values sit in even columns 2,4,6,8,10; odd columns are not read.
-            int.TryParse(internal2[2], out wave.damage);
-            int.TryParse(internal2[4], out wave.start_life);
-            int ab;
-            int.TryParse(internal2[6], out ab);
+            int.TryParse(cells[2], out character.damage);
+            int.TryParse(cells[4], out character.start_life);
+            int ability;
+            int.TryParse(cells[6], out ability);
             // The number is cast without range checking, so an unknown value becomes an undefined
             // enum member.
-            wave.ability = (DrillCharacterInfo.CHARACTER_ABILITY)ab;
-            int.TryParse(internal2[8], out wave.critical_rate);
-            int.TryParse(internal2[10], out wave.price);
+            character.ability = (DrillCharacterInfo.CHARACTER_ABILITY)ability;
+            int.TryParse(cells[8], out character.critical_rate);
+            int.TryParse(cells[10], out character.price);
 
-            characterList.Add(wave);
-            Debug.Log(wave);
+            characterList.Add(character);
+            Debug.Log(character);
         }
     }
     /// <summary>
@@ -756,32 +756,32 @@ public class DataManager : Singleton<DataManager>
         }
 
         string[] split = new string[] { "\r\n" };
-        string[] internals = csv.Split(split, System.StringSplitOptions.None);
+        string[] rows = csv.Split(split, System.StringSplitOptions.None);
 
-        for (int i = 2; i < internals.Length; ++i)
+        for (int i = 2; i < rows.Length; ++i)
         {
-            string[] internal2 = internals[i].Split(',');
+            string[] cells = rows[i].Split(',');
             SpaceInfo space = new SpaceInfo();
 
-            int.TryParse(internal2[0], out space.id);
+            int.TryParse(cells[0], out space.id);
 
-            int.TryParse(internal2[1], out space.barrier_min);
-            int.TryParse(internal2[2], out space.barrier_max);
+            int.TryParse(cells[1], out space.barrier_min);
+            int.TryParse(cells[2], out space.barrier_max);
 
-            int.TryParse(internal2[3], out space.fuel_count_min);
-            int.TryParse(internal2[4], out space.fuel_count_max);
+            int.TryParse(cells[3], out space.fuel_count_min);
+            int.TryParse(cells[4], out space.fuel_count_max);
 
-            int.TryParse(internal2[5], out space.fuel_amount_min);
-            int.TryParse(internal2[6], out space.fuel_amount_max);
+            int.TryParse(cells[5], out space.fuel_amount_min);
+            int.TryParse(cells[6], out space.fuel_amount_max);
 
-            int.TryParse(internal2[7], out space.distance_min);
-            int.TryParse(internal2[8], out space.distance_max);
+            int.TryParse(cells[7], out space.distance_min);
+            int.TryParse(cells[8], out space.distance_max);
 
-            int.TryParse(internal2[9], out space.wall_count_min);
-            int.TryParse(internal2[10],out space.wall_count_max);
+            int.TryParse(cells[9], out space.wall_count_min);
+            int.TryParse(cells[10],out space.wall_count_max);
 
-            int.TryParse(internal2[11], out space.wall_health_min);
-            int.TryParse(internal2[12], out space.wall_health_max);
+            int.TryParse(cells[11], out space.wall_health_min);
+            int.TryParse(cells[12], out space.wall_health_max);
 
             spaceList.Add(space);
             Debug.Log(space);

@@ -6,8 +6,8 @@ public class DataManagerLoader : MonoBehaviour
     void Start()
     {
         // Touching Instance creates or finds the DataManager; Init guards against repeat calls.
-        var InDataManager = Singleton<DataManager>.Instance;
-        InDataManager.Init();
+        var dataManager = Singleton<DataManager>.Instance;
+        dataManager.Init();
     }
 
     // Update is called once per frame

@@ -280,7 +280,7 @@ public class MapGenerator : Singleton<MapGenerator>
             }
         }
 
-        int totalFuel2 = 0;
+        int fuelSoFar = 0;
         //wall hp gen
         for(int i = 0; i < lineDataList.Count; ++i)
         {
@@ -292,7 +292,7 @@ public class MapGenerator : Singleton<MapGenerator>
                     // placed in earlier rows of this segment; e.g. roll 50, player HP 20, 8 fuel
                     // above gives 50/100*(4+20) = 12. The fuel tally is added after each row, so a
                     // row's own oil never counts toward its walls.
-                    lineDataList[i].meteors[j].hp = (int)(UnityEngine.Random.Range(info.wall_health_min, info.wall_health_max + 1) / 100f * (totalFuel2/2 + Singleton<GameManager>.Instance.GetPlayerHP()));
+                    lineDataList[i].meteors[j].hp = (int)(UnityEngine.Random.Range(info.wall_health_min, info.wall_health_max + 1) / 100f * (fuelSoFar/2 + Singleton<GameManager>.Instance.GetPlayerHP()));
                 }
             }
 
@@ -300,7 +300,7 @@ public class MapGenerator : Singleton<MapGenerator>
             {
                 if(lineDataList[i].items[j].type == ITEM_TYPE.OIL)
                 {
-                    totalFuel2 += lineDataList[i].items[j].amount;
+                    fuelSoFar += lineDataList[i].items[j].amount;
                 }
             }
         }
@@ -356,42 +356,42 @@ public class MapGenerator : Singleton<MapGenerator>
 
         WaveInfo info = dataManager.BalancedWaveList[index];
 
-        LineData l;
-        l = lineDataPool.Get();
-        l.isWave = true;
+        LineData lineData;
+        lineData = lineDataPool.Get();
+        lineData.isWave = true;
         // Only this line raises difficulty when it is returned to the pool.
-        l.difficultyUp = 1;
+        lineData.difficultyUp = 1;
 
         for (int i = 0; i < 5; ++i)
         {
-            l.meteors[i].hp = -1;
+            lineData.meteors[i].hp = -1;
         }
 
         // The first wave line fills all five lanes with pending walls; the shuffle keeps it full.
-        l.meteors.Shuffle();
-        waveData.Add(l);
+        lineData.meteors.Shuffle();
+        waveData.Add(lineData);
 
         int barrierCount = UnityEngine.Random.Range(info.barrier_min, info.barrier_max + 1);
         int normalWallCount = UnityEngine.Random.Range(info.rocks_min, info.rocks_max + 1);
 
         if (info.pattern_no == 2)
         {
-            l = lineDataPool.Get();
+            lineData = lineDataPool.Get();
 
             for (int i = 0; i < barrierCount; ++i)
             {
-                l.barriers[i] = true;
+                lineData.barriers[i] = true;
             }
 
-            l.barriers.Shuffle();
+            lineData.barriers.Shuffle();
 
             for (int i = 0; i < normalWallCount; ++i)
             {
-                l.meteors[i].hp = -1;
+                lineData.meteors[i].hp = -1;
             }
             
-            l.meteors.Shuffle();
-            waveData.Add(l);
+            lineData.meteors.Shuffle();
+            waveData.Add(lineData);
         }
         else if (info.pattern_no == 3)
         {
@@ -420,42 +420,42 @@ public class MapGenerator : Singleton<MapGenerator>
             normalWallCount2 = normalWallCount - normalWallCount1;        
 
             
-            l = lineDataPool.Get();
+            lineData = lineDataPool.Get();
             for (int i = 0; i < barrierCount1; ++i)
             {
-                l.barriers[i] = true;
+                lineData.barriers[i] = true;
             }
 
-            l.barriers.Shuffle();
+            lineData.barriers.Shuffle();
 
             for (int i = 0; i < normalWallCount1; ++i)
             {
-                l.meteors[i].hp = -1;
+                lineData.meteors[i].hp = -1;
             }
 
-            l.meteors.Shuffle();
-            waveData.Add(l);
+            lineData.meteors.Shuffle();
+            waveData.Add(lineData);
 
             
-            l = lineDataPool.Get();
-            l.isWave = true;
+            lineData = lineDataPool.Get();
+            lineData.isWave = true;
             for (int i = 0; i < barrierCount2; ++i)
             {
-                l.barriers[i] = true;
+                lineData.barriers[i] = true;
             }
 
-            l.barriers.Shuffle();
+            lineData.barriers.Shuffle();
 
             for (int i = 0; i < normalWallCount2; ++i)
             {
-                l.meteors[i].hp = -1;
+                lineData.meteors[i].hp = -1;
             }
 
-            waveData.Add(l);
+            waveData.Add(lineData);
         }
 
-        l = lineDataPool.Get();
-        waveData.Add(l);
+        lineData = lineDataPool.Get();
+        waveData.Add(lineData);
 
         //Star Changer
         foreach(LineData line in waveData)
@@ -680,10 +680,10 @@ public class MapGenerator : Singleton<MapGenerator>
                 continue;
             }
 
-            MovingBarrier mb2 = go.GetComponent<MovingBarrier>();
-            if (mb2 != null)
+            MovingBarrier movingBarrier = go.GetComponent<MovingBarrier>();
+            if (movingBarrier != null)
             {
-                barrierPool.ReturnItem(mb2.gameObject);
+                barrierPool.ReturnItem(movingBarrier.gameObject);
                 continue;
             }
 
@@ -703,35 +703,35 @@ public class MapGenerator : Singleton<MapGenerator>
         {
             poolInitialized = true;
 
-            EventDelegate event1 = new EventDelegate(this, "ActiveObject");
-            EventDelegate event2 = new EventDelegate(this, "HideObject");
-            EventDelegate event3 = new EventDelegate(this, "ReturnLineEvent");
+            EventDelegate activeEvent = new EventDelegate(this, "ActiveObject");
+            EventDelegate hideEvent = new EventDelegate(this, "HideObject");
+            EventDelegate returnLineEvent = new EventDelegate(this, "ReturnLineEvent");
             if (linePool == null)
             {
                 linePool = new PrefabPool(barrierLine);
-                linePool.SetGetAction(event1);
-                linePool.SetReturnAction(event3);
+                linePool.SetGetAction(activeEvent);
+                linePool.SetReturnAction(returnLineEvent);
                 linePool.ExpandPool(20);
             }
             if (meteorPool == null)
             {
                 meteorPool = new PrefabPool(meteorBlock);
-                meteorPool.SetGetAction(event1);
-                meteorPool.SetReturnAction(event2);
+                meteorPool.SetGetAction(activeEvent);
+                meteorPool.SetReturnAction(hideEvent);
                 meteorPool.ExpandPool(30);
             }
             if (itemPool == null)
             {
                 itemPool = new PrefabPool(item);
-                itemPool.SetGetAction(event1);
-                itemPool.SetReturnAction(event2);
+                itemPool.SetGetAction(activeEvent);
+                itemPool.SetReturnAction(hideEvent);
                 itemPool.ExpandPool(30);
             }
             if (barrierPool == null)
             {
                 barrierPool = new PrefabPool(barrier);
-                barrierPool.SetGetAction(event1);
-                barrierPool.SetReturnAction(event2);
+                barrierPool.SetGetAction(activeEvent);
+                barrierPool.SetReturnAction(hideEvent);
             }
         }
 
@@ -743,7 +743,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
         if (line.isWave)
         {
-            int playerSpaceHp = Singleton<GameManager>.Instance.GetPlayerHP();
+            int playerHp = Singleton<GameManager>.Instance.GetPlayerHP();
             if (CountMeteor(line.meteors) < 5)
             {
                 for (int i = 0; i < 5; ++i)
@@ -755,7 +755,7 @@ public class MapGenerator : Singleton<MapGenerator>
                         // later lines in the wave get less; e.g. budget 60, roll 30, HP 10 gives
                         // 3 hp and leaves 30.
                         int roll = UnityEngine.Random.Range(1, line.waveData.wallTotal[i]);
-                        int count = (int)(roll / 100f * playerSpaceHp);
+                        int count = (int)(roll / 100f * playerHp);
                         // Scaling can round down to zero; a block always keeps at least 1 hp.
                         if (count == 0)
                         {
@@ -775,7 +775,7 @@ public class MapGenerator : Singleton<MapGenerator>
                     {
                         // A full wall line spends the lane's whole remaining budget, scaled the
                         // same way.
-                        line.meteors[i].hp = (int)(line.waveData.wallTotal[i] / 100f * playerSpaceHp);
+                        line.meteors[i].hp = (int)(line.waveData.wallTotal[i] / 100f * playerHp);
                         if (line.meteors[i].hp == 0)
                         {
                             line.meteors[i].hp = 1;
@@ -910,8 +910,8 @@ public class MapGenerator : Singleton<MapGenerator>
             dataManager = Singleton<DataManager>.Instance;
         }
 
-        EventDelegate event1 = new EventDelegate(this, "LineDataReturnAction");
-        lineDataPool.SetReturnAction(event1);
+        EventDelegate returnEvent = new EventDelegate(this, "LineDataReturnAction");
+        lineDataPool.SetReturnAction(returnEvent);
 
         tmp_space_index = 0;
         difficulty = 0;
@@ -924,9 +924,9 @@ public class MapGenerator : Singleton<MapGenerator>
         yPos = 0;
     }
 
-    private float IndexToPos(int pos)
+    private float IndexToPos(int index)
     {
-        return -280f + pos * 140f;
+        return -280f + index * 140f;
     }
 
     // Update is called once per frame

@@ -35,7 +35,7 @@ public class PlayerControl : MonoBehaviour
     public Transform frontRaycaster;
     public float damageAmpTimer = 3;
     public float hitTimer = 0.1f;
-    private GameObject missile;
+    private GameObject missilePrefab;
     private float timeElapsed;
     private int damageAmplifier = 0;
     private float criticalRate = 0;
@@ -150,7 +150,7 @@ public class PlayerControl : MonoBehaviour
 
     private void Start()
     {
-        missile = Resources.Load<GameObject>("Prefabs/DrillerPrefabs/Missile");
+        missilePrefab = Resources.Load<GameObject>("Prefabs/DrillerPrefabs/Missile");
         tailPrefab = Resources.Load<GameObject>("Prefabs/DrillerPrefabs/Tail");
         drillingEffectPrefab = Resources.Load<GameObject>("Prefabs/DrillerPrefabs/DrillingEffect");
         starDrillingEffectPrefab = Resources.Load<GameObject>("Prefabs/DrillerPrefabs/StarDrillingEffect");
@@ -167,9 +167,9 @@ public class PlayerControl : MonoBehaviour
         transform.localPosition = v;
         for (int i = 0; i < tailTrail.Count; i++)
         {
-            var tralV = tailTrail[i];
-            tralV.Set(tralV.x, tralV.y - y * 140, tralV.z);
-            tailTrail[i] = tralV;
+            var trailPoint = tailTrail[i];
+            trailPoint.Set(trailPoint.x, trailPoint.y - y * 140, trailPoint.z);
+            tailTrail[i] = trailPoint;
         }
 
         for (int i = 0; i < tailParent.childCount; i++)
@@ -837,22 +837,22 @@ public class PlayerControl : MonoBehaviour
 
     public void ShootMissile()
     {
-        var d = Singleton<DataManager>.Instance;
-        GameObject missile = Instantiate(this.missile);
+        var dataManager = Singleton<DataManager>.Instance;
+        GameObject missile = Instantiate(missilePrefab);
         Vector3 v = this.transform.position;
         v.y += 100;
         missile.transform.localPosition = v;
-        missile.transform.localScale = new Vector3(d.MissileInfo.x_scale, d.MissileInfo.y_scale, 1);
-        float s = 0.0f;
+        missile.transform.localScale = new Vector3(dataManager.MissileInfo.x_scale, dataManager.MissileInfo.y_scale, 1);
+        float missileSpeed = 0.0f;
         if (boosterOn)
         {
-            s = d.MissileInfo.speed + d.BoosterInfo.speed;
+            missileSpeed = dataManager.MissileInfo.speed + dataManager.BoosterInfo.speed;
         }
         else
         {
-            s = d.MissileInfo.speed;
+            missileSpeed = dataManager.MissileInfo.speed;
         }
-        missile.GetComponent<MissileScript>().ShootMissile(s, d.MissileInfo.duration);
+        missile.GetComponent<MissileScript>().ShootMissile(missileSpeed, dataManager.MissileInfo.duration);
 
         var playerColl = this.GetComponents<Collider2D>();
         foreach (Collider2D coll in playerColl)
@@ -1127,7 +1127,7 @@ public class PlayerControl : MonoBehaviour
     public TweenScale lifePlusPump;
     public TweenScale lifePumping;
 
-    public Coroutine rt = null;
+    public Coroutine vibrateRoutine = null;
     private bool stopVibratePattern = false;
 
     private IEnumerator VibratePattern()
@@ -1151,10 +1151,10 @@ public class PlayerControl : MonoBehaviour
 
     public void StopVibratePattern()
     {
-        if (rt != null)
+        if (vibrateRoutine != null)
         {
-            StopCoroutine(rt);
-            rt = null;
+            StopCoroutine(vibrateRoutine);
+            vibrateRoutine = null;
         }
         stopVibratePattern = true;
     }
@@ -1178,11 +1178,11 @@ public class PlayerControl : MonoBehaviour
                 shake.PlayForward();
                 Singleton<GameManager>.Instance.ShakeCamera(3.0f, 3, 20);
 
-                // At most one vibration coroutine runs. StopVibratePattern clears rt so the next
-                // shake can start a new one.
-                if (rt == null)
+                // At most one vibration coroutine runs. StopVibratePattern clears vibrateRoutine so
+                // the next shake can start a new one.
+                if (vibrateRoutine == null)
                 {
-                    rt = StartCoroutine(VibratePattern());
+                    vibrateRoutine = StartCoroutine(VibratePattern());
                 }
             }
             else

@@ -413,12 +413,12 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 					return;
 				}
 
-				GameObject _prefab = Make_Popup(m_PopupPolicy);
+				GameObject _popup = Make_Popup(m_PopupPolicy);
 				// Make_Popup returns null while another popup sits under m_PopupParent, so this
 				// retries every frame until that popup closes.
-				if (_prefab == null)
+				if (_popup == null)
 				    return;
-				ScriptPopupPolicy _sender = _prefab.GetComponent<ScriptPopupPolicy>();
+				ScriptPopupPolicy _sender = _popup.GetComponent<ScriptPopupPolicy>();
 				_sender.Init_Callback(this, "CallBack", "ok_약관동의", "ok_약관거부");
 				// SHOWING matches neither case, so Update does nothing while the popup is open and
 				// waits for its callback.
@@ -443,11 +443,11 @@ public class SceneCi : MonoBehaviour, MonoBehaviour_Event
 			if (m_PopupParent.transform.childCount != 0)
 				return null;
 
-		GameObject _prefab = Instantiate(_Prefab);
-		_prefab.SetActive(true);
-		_prefab.transform.parent = m_PopupParent.transform;
-		_prefab.transform.localScale = m_PopupParent.transform.localScale;
-		return _prefab;
+		GameObject _popup = Instantiate(_Prefab);
+		_popup.SetActive(true);
+		_popup.transform.parent = m_PopupParent.transform;
+		_popup.transform.localScale = m_PopupParent.transform.localScale;
+		return _popup;
 	}
 
 	private void OnDestroy()

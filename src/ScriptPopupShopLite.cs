@@ -410,12 +410,12 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         {
             return;
         }
-        GameObject ob = GameObject.Instantiate(m_ShopDetail_Pakage) as GameObject; // 팝업창 생성
-        ob.SetActive(true);
-        ob.transform.parent = this.transform; // 계층적 이동
-        ob.transform.localScale = this.transform.localScale;
+        GameObject _detail = GameObject.Instantiate(m_ShopDetail_Pakage) as GameObject; // 팝업창 생성
+        _detail.SetActive(true);
+        _detail.transform.parent = this.transform; // 계층적 이동
+        _detail.transform.localScale = this.transform.localScale;
 
-        ob.GetComponent<ScriptPopupShopDetail>().InvenDetail_Init(this.gameObject, m_dic_Package[_obj], Net_ST.I.DIC_JSON_PRICE_DB);
+        _detail.GetComponent<ScriptPopupShopDetail>().InvenDetail_Init(this.gameObject, m_dic_Package[_obj], Net_ST.I.DIC_JSON_PRICE_DB);
     }
 
 
