@@ -515,7 +515,7 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 
     public void GetList_Render(MonoBehaviour _mb)
 	{
-		GetList_Render(_mb, (float)(m_nowAnimation.FPS * m_dt));
+		GetList_Render(_mb, m_nowAnimation.FPS * m_dt);
 	}
 
 	public void GetList_Render(MonoBehaviour _mb, int KeyNum)
@@ -553,7 +553,6 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 		// The key is wrapped into [0, MAX_FRAME); a zero MAX_FRAME pins it to 0 so the modulo
 		// never divides by zero. Example: key 13.5 with MAX_FRAME 12 gives 1.5.
 		KeyNum = (m_nowAnimation.MAX_FRAME == 0) ? 0 : (KeyNum % m_nowAnimation.MAX_FRAME);
-		float _keyNum = KeyNum;
 		Color32 _color = new Color32(255, 255, 255, 0);
 
 
@@ -598,7 +597,7 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 
 				// Ticks are assumed sorted by FRAME. The scan stops at the first tick past the
 				// key. Only a LINKNEXT tick whose successor lies past the key is interpolated.
-				if (_nowTick.FRAME > _keyNum)
+				if (_nowTick.FRAME > KeyNum)
 				{
 					break;
 				}
@@ -608,12 +607,12 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 					_linkFrame = m_nowAnimation.LAYER_ARRAY[iLayer].TICK_ARRAY[j+1].FRAME - _nowTick.FRAME;
 				}
 
-				if (_linkFrame > 0 && m_nowAnimation.LAYER_ARRAY[iLayer].TICK_ARRAY[j+1].FRAME > _keyNum)	// 프레임 사이값
+				if (_linkFrame > 0 && m_nowAnimation.LAYER_ARRAY[iLayer].TICK_ARRAY[j+1].FRAME > KeyNum)	// 프레임 사이값
 				{
-					_TICK.MiddleTick(_nowTick, m_nowAnimation.LAYER_ARRAY[iLayer].TICK_ARRAY[j+1], _keyNum, false);	// Interpolation
+					_TICK.MiddleTick(_nowTick, m_nowAnimation.LAYER_ARRAY[iLayer].TICK_ARRAY[j+1], KeyNum, false);	// Interpolation
 
 					if( _moduleIndex / 10000 == 1 )
-						Check_FrameAni(ref _module, _TICK, _moduleIndex, (int)FLOAT(_keyNum) - _nowTick.FRAME);	// (module 바인딩 변경)
+						Check_FrameAni(ref _module, _TICK, _moduleIndex, (int)FLOAT(KeyNum) - _nowTick.FRAME);	// (module 바인딩 변경)
 
 					break;
 				}
@@ -624,8 +623,8 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 			case 1:		// Module
 				if (!_TICK.isEmpty)
 				{
-					Vector2 POS = new Vector2 ((float)_TICK.POS.x, (float)_TICK.POS.y);
-					__matrix.SetMatrix((float)_TICK.SCALE.x, (float)_TICK.SCALE.y, (float)_TICK.ROT, _TICK.FLIP_X, _TICK.FLIP_Y);
+					Vector2 POS = new Vector2 (_TICK.POS.x, _TICK.POS.y);
+					__matrix.SetMatrix(_TICK.SCALE.x, _TICK.SCALE.y, _TICK.ROT, _TICK.FLIP_X, _TICK.FLIP_Y);
 
 					if (m_nowAnimation.LAYER_ARRAY[iLayer].IS_TWIST)
 					{
@@ -694,9 +693,7 @@ public class AF_SPRITE_ANI : MonoBehaviour {
 				// 버텍스 색 지정
 				if (_TICK.isEmpty)
 				{
-					byte _temp = _color.b = 0;
-					_color.b = _temp;
-					_color.a = _color.r = _color.g = _temp;
+					_color.a = _color.r = _color.g = _color.b = 0;
 				}
 				else if (m_Color == Color.white && m_Color_Ngui == Color.white)
 				{

@@ -239,8 +239,7 @@ public class DataManager : Singleton<DataManager>
     /// </summary>
     public IEnumerator SaveAllNetworkData()
     {
-        GameObject load = null;
-        load = GameManager.Instance.ShowPopupLoading();
+        GameObject load = GameManager.Instance.ShowPopupLoading();
 
         yield return SaveCharacterUnlockData();
         yield return SaveBestScore();
@@ -257,8 +256,7 @@ public class DataManager : Singleton<DataManager>
     /// </summary>
     public IEnumerator LoadAllNetworkData()
     {
-        GameObject load = null;
-        load = GameManager.Instance.ShowPopupLoading();
+        GameObject load = GameManager.Instance.ShowPopupLoading();
 
         G.Platform.Game.SetAchievementComplete("achievement_start_travel");
 

@@ -112,9 +112,7 @@ public class GameManager : Singleton<GameManager> {
 	/// </summary>
 	public GameObject ShowPopupLoading()
 	{
-		GameObject loading = STM.I.PopupLoading (PopupParent ());
-
-		return loading;
+		return STM.I.PopupLoading (PopupParent ());
 	}
 
 	/// <summary>
@@ -149,7 +147,7 @@ public class GameManager : Singleton<GameManager> {
 	public void ShowShopPopup(string depth)
 	{
 		// Layer 5 is Unity's built-in UI layer.
-		GameObject popup = GameObject.Instantiate (shopUI, PopupParent(), false) as GameObject;
+		GameObject popup = GameObject.Instantiate (shopUI, PopupParent(), false);
 		popup.layer = 5;
 		UIPanel panel = popup.GetComponent<UIPanel>();
 		ScriptPopupShopLite shop = popup.GetComponent<ScriptPopupShopLite> ();
@@ -165,9 +163,7 @@ public class GameManager : Singleton<GameManager> {
 	/// </summary>
 	public void ShowPauseUI()
 	{
-		GameObject newPanel = GameObject.Instantiate (pauseUI, PopupParent (), false) as GameObject;
-
-		PauseUI pause = newPanel.GetComponent<PauseUI> ();
+		GameObject newPanel = GameObject.Instantiate (pauseUI, PopupParent (), false);
 
 		newPanel.layer = LayerMask.NameToLayer ("UI");
 	}
@@ -476,7 +472,7 @@ public class GameManager : Singleton<GameManager> {
 	/// </summary>
 	public void ShowGameOverUI()
 	{
-		GameObject gameOver = GameObject.Instantiate(gameOverUI, PopupParent(), false) as GameObject;
+		GameObject gameOver = GameObject.Instantiate(gameOverUI, PopupParent(), false);
 		gameOver.layer = 5;
 	}
 
@@ -485,7 +481,7 @@ public class GameManager : Singleton<GameManager> {
 	/// </summary>
 	private void ShowContinueUI()
 	{
-		GameObject continue_s = GameObject.Instantiate(continueUI, PopupParent(), false) as GameObject;
+		GameObject.Instantiate(continueUI, PopupParent(), false);
 	}
 
 	/// <summary>

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -38,7 +37,7 @@ public class MapGenerator : Singleton<MapGenerator>
         line.Reset();
     }
 
-    private Boolean HasMeteor(MeteorData[] meteors)
+    private bool HasMeteor(MeteorData[] meteors)
     {
         foreach(MeteorData md in meteors)
         {
@@ -356,8 +355,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
         WaveInfo info = dataManager.BalancedWaveList[index];
 
-        LineData lineData;
-        lineData = lineDataPool.Get();
+        LineData lineData = lineDataPool.Get();
         lineData.isWave = true;
         // Only this line raises difficulty when it is returned to the pool.
         lineData.difficultyUp = 1;
@@ -413,11 +411,8 @@ public class MapGenerator : Singleton<MapGenerator>
                 barrierCount2 = barrierCount - barrierCount1;
             }
 
-            int normalWallCount1 = 0;
-            int normalWallCount2 = 0;
-
-            normalWallCount1 = UnityEngine.Random.Range(0, normalWallCount);
-            normalWallCount2 = normalWallCount - normalWallCount1;        
+            int normalWallCount1 = UnityEngine.Random.Range(0, normalWallCount);
+            int normalWallCount2 = normalWallCount - normalWallCount1;        
 
             
             lineData = lineDataPool.Get();
@@ -535,8 +530,7 @@ public class MapGenerator : Singleton<MapGenerator>
             GenerateLineData();
         }
 
-        int targetIndex = 0;
-        GenerateLine(generated[targetIndex], yPos + 1);
+        GenerateLine(generated[0], yPos + 1);
     }
 
     private int GetEmptySlot(LineData line)
@@ -800,7 +794,6 @@ public class MapGenerator : Singleton<MapGenerator>
             if (line.meteors[i].hp > 0)
             {
                 int hp = line.meteors[i].hp;
-                int index = i;
                 if (line.meteors[i].type != BLOCK_COLOR.STAR_BLOCK)
                 {
                     // Colour bands are seven hp wide: 1-7 is RANGE_1, 8-14 RANGE_2, and 64 or more
@@ -842,7 +835,7 @@ public class MapGenerator : Singleton<MapGenerator>
 
                 GameObject meteor = meteorPool.Get(go.transform, false);
                 meteor.GetComponent<MeteorBlock>().InitializeBlock(hp, line.meteors[i].type);
-                meteor.transform.localPosition = new Vector3(IndexToPos(index), 0, 0);
+                meteor.transform.localPosition = new Vector3(IndexToPos(i), 0, 0);
             }
             else if (line.items[i].amount > 0)
             {

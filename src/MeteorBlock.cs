@@ -324,8 +324,6 @@ public class MeteorBlock : MonoBehaviour {
 
         type = BLOCK_COLOR.BIG_STAR;
 
-        BoxCollider2D[] bcols = GetComponentsInChildren<BoxCollider2D>();
-
         healthNumber.gameObject.SetActive(false);
         frontCollider.enabled = false;
 
@@ -394,7 +392,7 @@ public class MeteorBlock : MonoBehaviour {
     {
         GameManager.Instance.PlayStarGainSound();
 
-        GameObject gs = GameObject.Instantiate(starGainEffect, transform, false) as GameObject;
+        GameObject gs = GameObject.Instantiate(starGainEffect, transform, false);
         gs.transform.localPosition = new Vector3(0, 95f, -10f);
 
     }

@@ -32,9 +32,7 @@ public class MineralUpgrader : MonoBehaviour {
 		int t_mineralUpgrade = Singleton<DataManager>.Instance.StartInfo.mineralUpgrade;
         if (t_mineralUpgrade < 10)
         {
-			int t_level = Singleton<DataManager>.Instance.StartInfo.mineralUpgrade;
-
-			STM.I.PopupYesNo (this, Singleton<GameManager>.Instance.PopupParent(), "Upgrade", "Get Score\r\n" + t_level + " ▶ " + (t_level+1), "Upgrade", string.Empty);
+			STM.I.PopupYesNo (this, Singleton<GameManager>.Instance.PopupParent(), "Upgrade", "Get Score\r\n" + t_mineralUpgrade + " ▶ " + (t_mineralUpgrade+1), "Upgrade", string.Empty);
 			
 		}
 	}

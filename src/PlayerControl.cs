@@ -978,7 +978,7 @@ public class PlayerControl : MonoBehaviour
                             DrillingEffect();
                         }
                         this.health -= damageTimes;
-                        Singleton<GameManager>.Instance.GetScore(damageTimes * damagePerHealth * (critical ? 2 : 1) * (int)10);
+                        Singleton<GameManager>.Instance.GetScore(damageTimes * damagePerHealth * (critical ? 2 : 1) * 10);
 
                     }
                 }

@@ -12,7 +12,7 @@ public class STM : Singleton<STM>
 
 	GameObject Make_Popup(string _name, Transform _parent)
 	{
-		return Instantiate(Resources.Load<GameObject>("Prefabs/Ui_Popup/" + _name), _parent) as GameObject;
+		return Instantiate(Resources.Load<GameObject>("Prefabs/Ui_Popup/" + _name), _parent);
 	}
 
 	public GameObject PopupOk(MonoBehaviour _sender, Transform _parent, string _title, string _text, string _method = null, string _ret = null)

@@ -220,17 +220,17 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 
                 if ((int)DIC_JSON_PAKAGE_DB[package]["buy_gem"] > 0)
                 {
-                    _price = (int)((DIC_JSON_PAKAGE_DB[package]["buy_gem"]));
+                    _price = (int)DIC_JSON_PAKAGE_DB[package]["buy_gem"];
                     _type = 1;
                 }
                 else if ((int)DIC_JSON_PAKAGE_DB[package]["buy_gold"] > 0)
                 {
-                    _price = (int)((DIC_JSON_PAKAGE_DB[package]["buy_gold"]));
+                    _price = (int)DIC_JSON_PAKAGE_DB[package]["buy_gold"];
                     _type = 0;
                 }
                 else if ((int)DIC_JSON_PAKAGE_DB[package]["buy_heart"] > 0)
                 {
-                    _price = (int)((DIC_JSON_PAKAGE_DB[package]["buy_heart"]));
+                    _price = (int)DIC_JSON_PAKAGE_DB[package]["buy_heart"];
                     _type = 2;
                 }
                 else
@@ -240,15 +240,12 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 
 
 
-                GameObject row_package = GameObject.Instantiate(m_RowBase_event) as GameObject;
+                GameObject row_package = GameObject.Instantiate(m_RowBase_event);
                 row_package.transform.parent = m_shop_0_item_table.transform;
                 row_package.transform.localScale = m_shop_0_item_table.transform.localScale;
                 row_package.name = "Item_" + package;
 
-                DateTime dateTime;
-                CultureInfo provider = CultureInfo.InvariantCulture;
-
-                dateTime = DateTime.ParseExact((string)DIC_JSON_PAKAGE_DB[package]["date_limite"], "yyyy-MM-dd[HH]", provider);
+                DateTime dateTime = DateTime.ParseExact((string)DIC_JSON_PAKAGE_DB[package]["date_limite"], "yyyy-MM-dd[HH]", CultureInfo.InvariantCulture);
 
 
                 row_package.transform.FindChild("Sprite_정보백판").FindChild("Label_상품이름").GetComponent<UILabel>().text
@@ -295,7 +292,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
 
     public void Link_Label(GameObject _target)
     {
-        m_Fly_item_target = _target.gameObject.transform.position;
+        m_Fly_item_target = _target.transform.position;
     }
 
     public void ShopDetail(GameObject _obj)
@@ -410,7 +407,7 @@ public class ScriptPopupShopLite : MonoBehaviour , MonoBehaviour_Event
         {
             return;
         }
-        GameObject _detail = GameObject.Instantiate(m_ShopDetail_Pakage) as GameObject; // 팝업창 생성
+        GameObject _detail = GameObject.Instantiate(m_ShopDetail_Pakage); // 팝업창 생성
         _detail.SetActive(true);
         _detail.transform.parent = this.transform; // 계층적 이동
         _detail.transform.localScale = this.transform.localScale;
