@@ -48,7 +48,7 @@ public class DrillerItem : MonoBehaviour
 
         if(sprite != null)
         {
-            sprite.gameObject.transform.localScale = new Vector3(1, 1, 1);
+            sprite.gameObject.transform.localScale = Vector3.one;
         }
 
         // Rearms the latch so a reused item can be picked up again.

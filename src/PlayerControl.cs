@@ -317,7 +317,7 @@ public class PlayerControl : MonoBehaviour
     {
         // Velocity is zeroed every physics step, so position is driven only through the transform
         // and collisions never push the ship.
-        body.velocity = new Vector2(0, 0);
+        body.velocity = Vector2.zero;
     }
 
     public void SetSpeed(float speed)
@@ -765,7 +765,7 @@ public class PlayerControl : MonoBehaviour
 
         if (!move && !mMove)
         {
-            this.sprite.transform.rotation = Quaternion.Euler(new Vector3(0, 0, 0));
+            this.sprite.transform.rotation = Quaternion.identity;
         }
 
         // The limits are world-space points. Only the x component is compared after the
