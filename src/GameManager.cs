@@ -74,7 +74,7 @@ public class GameManager : Singleton<GameManager> {
 	public bool isPaused { get { return (pauseList.Count > 0); } }
 	
 	/// <summary>
-	/// Handle the process of get pause object.
+	/// Hands out a new pause token.
 	/// </summary>
 	public PauseObject Pause()
 	{
@@ -98,7 +98,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Popupparent of driller
+	/// The transform that popups are shown under.
 	/// </summary>
 	public Transform PopupParent()
 	{
@@ -116,9 +116,9 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Out the of money popup.
+	/// Shows the out-of-money popup.
 	/// </summary>
-	/// <returns>The of money popup.</returns>
+	/// <returns>The out-of-money popup.</returns>
 	/// <param name="currentDepth">Current depth.</param>
 	public GameObject OutOfMoneyPopup(int currentDepth)
 	{
@@ -141,7 +141,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Shows the shop popup. for just only client
+	/// Shows the shop popup, on the client only.
 	/// </summary>
 	/// <param name="depth">Depth.</param>
 	public void ShowShopPopup(string depth)
@@ -169,7 +169,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the ship dead sound.
+	/// Plays the ship dead sound.
 	/// </summary>
 	public void PlayShipDeadSound()
 	{
@@ -180,7 +180,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the click sound.
+	/// Plays the click sound.
 	/// </summary>
 	public void PlayClickSound()
 	{
@@ -191,7 +191,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the ore sound.
+	/// Plays the ore sound.
 	/// </summary>
 	public void PlayOreSound()
 	{
@@ -202,7 +202,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the life sound.
+	/// Plays the life sound.
 	/// </summary>
 	public void PlayLifeSound()
 	{
@@ -213,7 +213,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the change star sound.
+	/// Plays the change star sound.
 	/// </summary>
 	public void PlayChangeStarSound()
 	{
@@ -224,7 +224,7 @@ public class GameManager : Singleton<GameManager> {
 	}	
 
 	/// <summary>
-	/// Plaies the critical sound. 
+	/// Plays the critical sound. 
 	/// </summary>	
 	public void PlayCriticalSound()
 	{
@@ -235,7 +235,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the drill sound.
+	/// Plays the drill sound.
 	/// </summary>	
 	public void PlayDrillSound()
 	{
@@ -246,7 +246,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the meteor crack sound.
+	/// Plays the meteor crack sound.
 	/// </summary>	
 	public void PlayMeteorCrackSound()
 	{
@@ -257,7 +257,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the meteor break sound.
+	/// Plays the meteor break sound.
 	/// </summary>	
 	public void PlayMeteorBreakSound()
 	{
@@ -268,7 +268,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the star gain sound.
+	/// Plays the star gain sound.
 	/// </summary>
 	public void PlayStarGainSound()
 	{
@@ -646,7 +646,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Games the over.
+	/// Ends the run: the ship explodes, then the continue popup opens.
 	/// </summary>
 	public void GameOver()
 	{
@@ -814,7 +814,7 @@ public class GameManager : Singleton<GameManager> {
 	}
 
 	/// <summary>
-	/// Plaies the BGM.
+	/// Plays the BGM.
 	/// </summary>
 	public void PlayBGM()
 	{
