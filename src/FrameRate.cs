@@ -7,11 +7,10 @@ public class FrameRate : MonoBehaviour
 	void Awake ()
 	{
 
+		Application.targetFrameRate = frameRate;
 		if (vsync) {
-			Application.targetFrameRate = frameRate;
 			QualitySettings.vSyncCount = 1;	//vsyncCount =1번당 1 프레임, vsyncCount 0번시 targetFrame으로 작동
 		} else {
-			Application.targetFrameRate = frameRate;
 			QualitySettings.vSyncCount = 0;
 		}
 	}

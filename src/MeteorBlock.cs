@@ -189,8 +189,6 @@ public class MeteorBlock : MonoBehaviour {
         // handle health zero
         if (healthZeroCalled == false && health <= 0)
         {
-            healthZeroCalled = true;
-
             OnHealthZero(false);
 
             crackSprite.gameObject.SetActive(false);
